@@ -1,0 +1,7 @@
+namespace Sysavan.Domain.Genuines
+{
+    public class DeviceId : Entity
+    {
+        public string id { get; set; }
+    }
+}

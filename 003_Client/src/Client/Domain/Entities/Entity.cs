@@ -1,0 +1,9 @@
+namespace Sysavan.Domain
+{
+    public abstract class Entity
+    {
+        public string entityId { get; set; }
+
+        protected Entity() { }
+    }
+}

@@ -1,0 +1,4 @@
+public class TutorialCache : Sysavan.Domain.Entity
+{
+    public int seenQuestionTypes { get; set; }
+}

@@ -1,0 +1,15 @@
+namespace Sysavan.Domain.Games.Questions
+{
+    public class MaximumQuestion : Question
+    {
+        public int answer { get; set; }
+
+        /// <summary>
+        ///     Special places for special pictures.
+        /// </summary>
+        public int[] placesPictures { get; set; }
+
+        public int x { get; set; }
+        public int y { get; set; }
+    }
+}

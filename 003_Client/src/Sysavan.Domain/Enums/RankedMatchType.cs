@@ -1,0 +1,8 @@
+namespace Sysavan.Domain.Enums
+{
+    public enum RankedMatchType
+    {
+        ByEnergy,
+        ByCoin
+    }
+}

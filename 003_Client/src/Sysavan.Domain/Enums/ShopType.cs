@@ -1,0 +1,14 @@
+using Sysavan.Core.Attributes;
+
+namespace Sysavan.Domain.Enums
+{
+    public enum ShopType
+    {
+        Pack,
+        Coin,
+        Energy,
+        Avatar,
+        Vip,
+        ExperienceAccelerator
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Domain.Enums
+{
+    public enum TurnAnswerIndex
+    {
+        One,
+        Two,
+        Three
+    }
+}

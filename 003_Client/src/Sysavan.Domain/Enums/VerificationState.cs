@@ -1,0 +1,11 @@
+using Sysavan.Core.Attributes;
+
+namespace Sysavan.Domain.Enums
+{
+    public enum VerificationState
+    {
+        Pending,
+        Accepted,
+        Rejected
+    }
+}

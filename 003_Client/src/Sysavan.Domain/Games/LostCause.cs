@@ -1,0 +1,8 @@
+namespace Sysavan.Domain.Games
+{
+    public enum ResultLostCause
+    {
+        TimesUp,
+        LessPoints
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sysavan.Domain.Games
+{
+    public enum ResultState
+    {
+        Playing,
+        Won,
+        Lost,
+        Tied
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sysavan.Domain.Genuines
+{
+    public enum GenuineError
+    {
+        RunOnEmulator,
+        InvalidSignature,
+        RunByCloner,
+        NoValidLockFile
+    }
+}

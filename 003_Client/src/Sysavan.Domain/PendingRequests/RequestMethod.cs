@@ -1,0 +1,8 @@
+namespace Sysavan.Domain.PendingRequests
+{
+    public enum RequestMethod
+    {
+        Get,
+        Post
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Sysavan.Services.Infrastructure
+{
+    public class InternetReachabilityChecker
+    {
+        public bool IsNotReachable() => Application.internetReachability == NetworkReachability.NotReachable;
+    }
+}

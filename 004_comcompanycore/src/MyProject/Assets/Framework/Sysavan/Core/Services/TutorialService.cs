@@ -1,0 +1,88 @@
+using System.Linq;
+using Sysavan.DataAccess;
+using Sysavan.Domain.Enums;
+
+namespace Sysavan.Services
+{
+	public class TutorialService : ITutorialService
+	{
+		#region fields
+
+		private readonly IAccountService _accountService;
+		private readonly IRepository _repository;
+		private TutorialCache _tutorialCache;
+
+		#endregion
+
+		public bool isFirstGamePlayed => _accountService.data.isFirstGamePlayed;
+
+		public bool isTutorialCompleted => _accountService.data.isTutorialCompleted;
+
+		public TutorialService(IAccountService accountService, IRepository repository)
+		{
+			_accountService = accountService;
+			_repository = repository;
+			_tutorialCache = _repository.GetAll<TutorialCache>().FirstOrDefault();
+		}
+
+		public void ClearCache()
+		{
+			_repository.DeleteAll<TutorialCache>();
+			_tutorialCache = null;
+		}
+
+		public void CreateCacheIfNotExists()
+		{
+			if (_tutorialCache != null)
+				return;
+
+			_tutorialCache = new TutorialCache();
+			_repository.Insert(_tutorialCache);
+		}
+
+		public bool IsSeenQuestionTutorial(Category category)
+		{
+			if (_tutorialCache == null)
+				return true;
+
+			var questionType = GetQuestionType(category);
+			return (_tutorialCache.seenQuestionTypes & (int)questionType) != 0;
+		}
+
+		public void SetQuestionTutorialAsSeen(Category category)
+		{
+			var questionType = GetQuestionType(category);
+			if (IsSeenQuestionTutorial(category))
+				return;
+			_tutorialCache.seenQuestionTypes += (int)questionType;
+			_repository.Update(_tutorialCache);
+		}
+
+		private QuestionType GetQuestionType(Category category)
+		{
+			switch (category)
+			{
+				case Category.math:
+					return QuestionType.math;
+				case Category.analogy:
+					return QuestionType.analogy;
+				case Category.language_correctOrder:
+					return QuestionType.language_correctOrder;
+				case Category.language_patternCompletion:
+					return QuestionType.language_patternCompletion;
+				case Category.language_pairWord:
+					return QuestionType.language_pairWord;
+				case Category.language_homonym:
+					return QuestionType.language_homonym;
+				case Category.language_description:
+					return QuestionType.language_description;
+				case Category.language_conversation:
+					return QuestionType.language_conversation;
+				case Category.multimedia:
+					return QuestionType.multimedia;
+				default:
+					return QuestionType.normal;
+			}
+		}
+	}
+}

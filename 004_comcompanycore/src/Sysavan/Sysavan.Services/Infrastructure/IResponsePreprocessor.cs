@@ -1,0 +1,7 @@
+namespace Sysavan.Services.Infrastructure
+{
+    public interface IResponsePreprocessor
+    {
+        bool Handle(ServiceResponse serviceResponse);
+    }
+}

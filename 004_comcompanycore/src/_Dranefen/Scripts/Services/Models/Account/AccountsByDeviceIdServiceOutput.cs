@@ -1,0 +1,15 @@
+namespace Sysavan.Services.Models.Account
+{
+    public class AccountsByDeviceIdServiceOutput
+    {
+        public string avatarPartIds { get; set; }
+
+        public string displayName { get; set; }
+
+        public int level { get; set; }
+
+        public int score { get; set; }
+
+        public long userId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.Services.Models.Account
+{
+    public class PasswordByDeviceIdServiceOutput
+    {
+        public string password { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace Sysavan.Services.Models.Games
+{
+    public class GameChatServiceOutput
+    {
+        public bool blockedChat { get; set; }
+
+        public List<ChatMessageModel> messages { get; set; }
+
+        public bool otherUserBlockedChat { get; set; }
+
+        public bool otherUserReportedChat { get; set; }
+
+        public bool reportedChat { get; set; }
+
+        public class ChatMessageModel
+        {
+            public DateTime createdDate { get; set; }
+
+            public string message { get; set; }
+
+            public long userId { get; set; }
+        }
+    }
+}

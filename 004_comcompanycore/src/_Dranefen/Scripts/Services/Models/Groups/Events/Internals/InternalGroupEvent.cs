@@ -1,0 +1,20 @@
+namespace Sysavan.Services.Models.Groups.Events.Internals
+{
+    internal class InternalGroupEvent
+    {
+        public InternalGroupUser user
+        {
+            set
+            {
+                if (value == null)
+                    return;
+                userId = value.id;
+                userDisplayName = value.displayName;
+            }
+        }
+
+        public string userDisplayName { get; set; }
+
+        public long userId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.Services.Models.Groups.Events
+{
+    public class GroupEvent
+    {
+        public GroupUser user { get; set; }
+    }
+}

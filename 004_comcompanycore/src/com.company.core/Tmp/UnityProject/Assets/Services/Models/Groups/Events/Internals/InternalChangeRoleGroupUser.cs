@@ -1,0 +1,9 @@
+using Sysavan.Domain.Enums;
+
+namespace Sysavan.Services.Models.Groups.Events.Internals
+{
+    internal class InternalChangeRoleGroupUser : InternalGroupUser
+    {
+        public GroupRole groupRole { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class RequestJoiningGroupApiInput
+    {
+        public long groupId { get; set; }
+        public string message { get; set; }
+    }
+}

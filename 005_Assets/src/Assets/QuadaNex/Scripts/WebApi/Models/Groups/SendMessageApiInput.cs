@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class SendMessageApiInput
+    {
+        public string message { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class SendMessageApiOutput
+    {
+        public long id { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class SetJoinGroupResultApiInput
+    {
+        public bool accepted { get; set; }
+        public long groupChatId { get; set; }
+    }
+}

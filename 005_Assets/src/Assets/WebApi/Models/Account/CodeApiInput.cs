@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Account
+{
+    public class CodeApiInput
+    {
+        public string code { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Account
+{
+    public class DisplayNameApiInput
+    {
+        public string displayName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Account
+{
+    public class EnableChatApiInput
+    {
+        public bool chatEnabled { get; set; }
+    }
+}

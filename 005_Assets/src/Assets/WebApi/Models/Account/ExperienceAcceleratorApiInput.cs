@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Account
+{
+    public class ExperienceAcceleratorApiInput
+    {
+        public int experienceAcceleratorId { get; set; }
+    }
+}

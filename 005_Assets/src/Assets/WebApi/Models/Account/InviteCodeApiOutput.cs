@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Account
+{
+    public class InviteCodeApiOutput
+    {
+        public string code { get; set; }
+    }
+}

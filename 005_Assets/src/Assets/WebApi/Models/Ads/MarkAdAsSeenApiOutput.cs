@@ -1,0 +1,9 @@
+using System;
+
+namespace Sysavan.WebApi.Models.Ads
+{
+    public class MarkAdAsSeenApiOutput
+    {
+        public DateTime nextValidTime { get; set; }
+    }
+}

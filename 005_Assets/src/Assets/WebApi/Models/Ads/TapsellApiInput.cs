@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Ads
+{
+    public class TapsellApiInput 
+    {
+        public string suggestionId { get; set; }
+    }
+}

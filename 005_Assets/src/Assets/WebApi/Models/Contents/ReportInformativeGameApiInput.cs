@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Contents
+{
+    public class ReportInformativeGameApiInput 
+    {
+        public int id { get; set; }
+        public string description { get; set; }
+    }
+}

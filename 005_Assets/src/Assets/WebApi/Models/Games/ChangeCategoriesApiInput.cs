@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Games
+{
+    public class ChangeCategoriesApiInput
+    {
+        public long gameId { get; set; }
+        public string gameRoundId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Games
+{
+    public class GameMessageApiInput 
+    {
+        public long gameId { get; set; }
+        public string message { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Games
+{
+    public class MarkQuestionsAsSeenApiInput
+    {
+        public long gameId { get; set; }
+        public string gameRoundId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Games
+{
+    public class ReportChatApiInput
+    {
+        public long gameId { get; set; }
+    }
+}

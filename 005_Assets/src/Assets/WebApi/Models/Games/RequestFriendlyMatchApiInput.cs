@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Games
+{
+    public class RequestFriendlyMatchApiInput 
+    {
+        public long friendId { get; set; }
+    }
+}

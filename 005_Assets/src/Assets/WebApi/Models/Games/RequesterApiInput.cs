@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Games
+{
+    public class RequesterApiInput
+    {
+        public long requesterId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace Sysavan.WebApi
+{
+    public interface IPingApi
+    {
+        IEnumerator Echo(System.Action<bool> echoReplied);
+    }
+}

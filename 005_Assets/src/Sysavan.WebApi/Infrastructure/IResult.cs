@@ -1,0 +1,10 @@
+using Sysavan.Domain.Enums;
+
+namespace Sysavan.WebApi.Infrastructure
+{
+    public interface IResult
+    {
+        ApiResultCode code { get; }
+        string message { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Infrastructure
+{
+    public interface IUrlService
+    {
+        string CreateUrl(string apiPath, string version = null);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Sysavan.WebApi.Infrastructure
+{
+    [Serializable]
+    public class ServerSettings
+    {
+        public string apiVersion;
+        public string hostAddress;
+    }
+}

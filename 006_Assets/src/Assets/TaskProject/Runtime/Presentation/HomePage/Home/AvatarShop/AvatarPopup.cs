@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using Sysavan.Presentation.Avatars;
+using Sysavan.Presentation.HomePage.Home.AvatarShop;
+using Sysavan.Presentation.HomePage.Home.AvatarShop.Scroller;
+using UnityEngine;
+using AvatarShopModel = Sysavan.Presentation.HomePage.Home.AvatarShop.Scroller.AvatarShopModel;
+
+namespace Sysavan.AvatarTest
+{
+    public class AvatarPopup : MonoBehaviour
+    {
+        public List<GroupAvatar> Avatars;
+        public AvatarShopModel Details;
+
+        public void DeactiveFrames()
+        {
+            foreach (var avatar in Avatars)
+            {
+                avatar.Frame.enabled = false;
+            }
+        }
+
+        public void DeactivePanel()
+        {
+            AvatarShopUI.Instance.DeactiveAllButtonBuyShopAvatars();
+            Deselect();
+        }
+
+        public void Deselect()
+        {
+            gameObject.SetActive(false);
+        }
+
+        public void Set(AvatarPartType avatarPartType, List<AvatarShopModel> avatars)
+        {
+            DeactiveAvatars();
+            gameObject.SetActive(true);
+            switch (avatarPartType)
+            {
+                case AvatarPartType.Hair:
+                    SetActiveCloth(false);
+                    break;
+                case AvatarPartType.Clothe:
+                    SetActiveCloth(true);
+                    break;
+                case AvatarPartType.Mouth:
+                    SetActiveMouth();
+                    break;
+                case AvatarPartType.Background:
+                    break;
+                default:
+                    break;
+            }
+
+            for (var i = 0; i < avatars.Count; i++)
+            {
+                try
+                {
+                    Avatars[i].Set(avatars[i]);
+                    Avatars[i].gameObject.SetActive(true);
+                }
+                catch
+                {
+                    Debug.LogError(avatars[i].avatarPartId);
+                }
+            }
+        }
+
+        private void DeactiveAvatars()
+        {
+            foreach (var groupAvatar in Avatars)
+            {
+                groupAvatar.gameObject.SetActive(false);
+            }
+        }
+
+        private void SetActiveCloth(bool value)
+        {
+            foreach (var groupAvatar in Avatars)
+            {
+                groupAvatar.Avatar.Body.gameObject.SetActive(value);
+                foreach (var hair in groupAvatar.Avatar.Hair)
+                {
+                    hair.gameObject.SetActive(!value);
+                }
+
+                foreach (var hair in groupAvatar.Avatar.Cloth)
+                {
+                    hair.gameObject.SetActive(value);
+                }
+
+                foreach (var hair in groupAvatar.Avatar.Mouth)
+                {
+                    hair.gameObject.SetActive(false);
+                }
+            }
+        }
+
+        private void SetActiveMouth()
+        {
+            foreach (var groupAvatar in Avatars)
+            {
+                groupAvatar.Avatar.Body.gameObject.SetActive(false);
+                foreach (var hair in groupAvatar.Avatar.Hair)
+                {
+                    hair.gameObject.SetActive(false);
+                }
+
+                foreach (var hair in groupAvatar.Avatar.Cloth)
+                {
+                    hair.gameObject.SetActive(false);
+                }
+
+                foreach (var hair in groupAvatar.Avatar.Mouth)
+                {
+                    hair.gameObject.SetActive(true);
+                }
+            }
+        }
+    }
+}

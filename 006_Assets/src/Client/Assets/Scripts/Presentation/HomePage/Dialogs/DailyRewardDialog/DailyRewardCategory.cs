@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Dialogs.DailyRewardDialog
+{
+  public enum DailyRewardCategory
+  {
+    Coin,
+    Energy,
+    CoinAndEnergy
+  }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.Presentation.HomePage.Dialogs
+{
+  public enum GroupRankViewMode
+  {
+    Score,
+    Win
+  }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Dialogs
+{
+  public enum UserRankViewMode
+  {
+    Score,
+    Level,
+    Donate
+  }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile
+{
+  public enum GroupProfileViewMode
+  {
+    ViewOnly,
+    ViewAndJoin,
+    Edit
+  }
+}

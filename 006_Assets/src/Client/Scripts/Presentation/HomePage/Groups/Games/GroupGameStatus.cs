@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Groups.Games
+{
+  public enum GroupGameStatus
+  {
+    SelectUsers,
+    Search,
+    ActiveGame
+  }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Groups.Games.Status
+{
+  public enum GroupGameStatusPlayState
+  {
+    Start,
+    Resume,
+    Disable
+  }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.Presentation.HomePage.Groups.Games.Status
+{
+  public enum GroupGameStatusViewMode
+  {
+    CurrentGame,
+    History
+  }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Home.Questions
+{
+  public enum QuestionViewMode
+  {
+    Answer,
+    View,
+    Tutorial
+  }
+}

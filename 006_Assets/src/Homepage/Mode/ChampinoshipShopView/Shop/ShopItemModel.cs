@@ -1,0 +1,19 @@
+namespace Sysavan.Presentation.HomePage.Shops
+{
+    public class ShopItemModel
+    {
+        public int amount;
+        public ShopItemCategory category;
+        public int id;
+        public int price;
+        public int spriteId;
+        public ShopItemModel(int id, int amount, int price, int spriteId, ShopItemCategory category)
+        {
+            this.id = id;
+            this.amount = amount;
+            this.price = price;
+            this.spriteId = spriteId;
+            this.category = category;
+        }
+    }
+}

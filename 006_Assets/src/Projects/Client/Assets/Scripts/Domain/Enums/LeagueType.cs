@@ -1,0 +1,8 @@
+public enum LeagueType
+{
+    Daily,
+
+    Weekly,
+
+    Monthly
+}

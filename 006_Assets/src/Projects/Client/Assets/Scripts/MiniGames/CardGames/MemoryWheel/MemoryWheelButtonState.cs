@@ -1,0 +1,11 @@
+namespace Sysavan.MiniGames.CardGames.MemoryWheel
+{
+  public enum MemoryWheelButtonState
+  {
+    Deactive,
+    Active,
+    Correct,
+    Wrong,
+    Missing
+  }
+}

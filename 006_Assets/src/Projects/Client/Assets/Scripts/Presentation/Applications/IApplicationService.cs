@@ -1,0 +1,8 @@
+namespace Sysavan.Presentation.Applications
+{
+  public interface IApplicationService
+  {
+    void Quit();
+    void Restart();
+  }
+}

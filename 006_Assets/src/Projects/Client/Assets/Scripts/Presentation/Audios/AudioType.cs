@@ -1,0 +1,8 @@
+namespace Sysavan.Presentation.Audios
+{
+  public enum AudioType
+  {
+    Music,
+    SoundEffect
+  }
+}

@@ -1,0 +1,11 @@
+namespace Sysavan.Presentation.Avatars
+{
+  public enum ShopAvatarType
+  {
+    Set,
+    Bought,
+    SoftCurrency,
+    HardCurrency,
+    Lock
+  }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.GroupViews
+{
+  public enum MemberCountState
+  {
+    MemberCount,
+    MemberAndMaxMemberCount,
+    OnlineMemberAndMemberCount
+  }
+}
