@@ -67,7 +67,7 @@ namespace Sysavan.DataAccess
         {
             if (string.IsNullOrEmpty(value.entityId))
             {
-                new ArgumentException("entityIs is invalid.");
+                throw new ArgumentException("entityIs is invalid.");
             }
             Save(value);
             return value;

@@ -611,7 +611,7 @@ namespace Sysavan.Services
                 return OAuthTokensValidationResult.TokensNotValid;
             }
 
-            return OAuthTokensValidationResult.ValidationSucceeded;
+            return OAuthTokensValidationResult.Valid;
         }
 
         private string GetEncryptedDeviceId()

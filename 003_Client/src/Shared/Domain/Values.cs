@@ -36,7 +36,7 @@ namespace Sysavan.Domain.Enums
         AlreadyLoggedIn = 27,
         PurchaseAlreadyVerified = 28,
         ChatAlreadyReported = 29,
-        AlreadyExists = 30,
+        AlreadyDone = 30,
     }
 
     public enum Category
@@ -66,13 +66,13 @@ namespace Sysavan.Domain.Enums
         MemoryMatch = 21,
         MemoryWheel = 22,
         
-        ThreeAddends = 30,
+        TripleAddends = 30,
         Dissimilar = 31,
         Maximum = 32,
         Symmetry = 33,
         
-        WordsTable = 40,
-        MakingWords = 41,
+        WordTable = 40,
+        MakeWord = 41,
     }
 
     public enum Difficulty
@@ -116,10 +116,10 @@ namespace Sysavan.Domain.Enums
     public enum GameType
     {
         [DisplayName("بازی امتیازی")]
-        RankedMatch = 0,
+        Ranked = 0,
         
         [DisplayName("بازی دوستانه")]
-        FriendlyMatch = 1,
+        Friendly = 1,
     }
 
     /// <summary>
@@ -134,10 +134,10 @@ namespace Sysavan.Domain.Enums
     public enum GroupDonationType
     {
         [DisplayName("سکه")]
-        Coins = 0,
+        Coin = 0,
         
         [DisplayName("انرژی")]
-        Energies = 1,
+        Energy = 1,
     }
 
     public enum GroupEventType
@@ -181,7 +181,7 @@ namespace Sysavan.Domain.Enums
         Leader = 0,
         
         [DisplayName("معاون")]
-        CoLeader = 1,
+        Officer = 1,
         
         [DisplayName("عضو")]
         Member = 2,
@@ -198,8 +198,8 @@ namespace Sysavan.Domain.Enums
     public enum OAuthTokensValidationResult
     {
         Valid = 0,
-        LogingNeeded = 1,
-        RefreshTokensNeeded = 2,
+        TokensNotFound = 1,
+        TokensNotValid = 2,
     }
 
     public enum PageIndex

@@ -2,8 +2,9 @@ namespace Sysavan.Domain.Enums
 {
     public enum TurnAnswerIndex
     {
-        One,
-        Two,
-        Three
+        Undefined = -1,
+        First,
+        Second,
+        Third
     }
 }

@@ -56,7 +56,7 @@ namespace Sysavan.Services
         {
             if (EmulatorDetector.IsRunOnEmulator())
             {
-                return GenuineError.Emulator;
+                return GenuineError.RunOnEmulator;
             }
 
             var signatureHashCode = SignatureValidator.GetSignatureHashCode();
@@ -65,17 +65,17 @@ namespace Sysavan.Services
                 (signatureHashCode != null &&
                 signatureHashCode != -1948958640))
             {
-                return GenuineError.SignatureMismatch;
+                return GenuineError.InvalidSignature;
             }
 
             if (IsPersistentDataPathInvalid())
             {
-                return GenuineError.ModifiedBundleIdentifier;
+                return GenuineError.RunByCloner;
             }
 
             if (!IsLockFileValid())
             {
-                return GenuineError.InvalidLockFile;
+                return GenuineError.NoValidLockFile;
             }
 
             return null;

@@ -74,7 +74,7 @@ namespace Sysavan.Services
                         status = joiningResultEvent.status
                     };
 
-                case GroupEventType.Kick:
+                case GroupEventType.Kicked:
                     var kickEvent = _jsonService.Deserialize<InternalKickGroupEvent>(content);
                     return new KickGroupEvent
                     {
@@ -105,7 +105,7 @@ namespace Sysavan.Services
                         message = _messagingService.Decode(message.message)
                     };
 
-                case GroupEventType.ChangeRole:
+                case GroupEventType.ChangedRole:
                     var changeRoleEvent = _jsonService.Deserialize<InternalChangeRoleGroupEvent>(content);
                     return new ChangeRoleGroupEvent
                     {
@@ -118,11 +118,11 @@ namespace Sysavan.Services
                         oldGroupRole = changeRoleEvent.oldGroupRole
                     };
 
-                case GroupEventType.MigrateToAdvancedGroup:
-                case GroupEventType.Leave:
-                case GroupEventType.Cancel:
-                case GroupEventType.DepositAmountChanged:
-                case GroupEventType.DepositStatusChanged:
+                case GroupEventType.Join:
+                case GroupEventType.Left:
+                case GroupEventType.GroupGameSearching:
+                case GroupEventType.GroupGameStopSearching:
+                case GroupEventType.GroupGameStarted:
                     var internalChatEvent = _jsonService.Deserialize<InternalGroupEvent>(content);
                     return new GroupEvent
                     {

@@ -6,6 +6,8 @@ namespace Sysavan.Core.Views.BottomNavigations
 {
     public class BottomNavigation : MonoBehaviour
     {
+        public enum Button { Shop, Statistics, Home, Group, Settings }
+
         public bool autoInitialize = true;
         public CanvasGroup canvasGroup;
         public BottomNavigationButton[] buttons;

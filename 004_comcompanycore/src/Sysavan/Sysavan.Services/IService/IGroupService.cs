@@ -32,7 +32,7 @@ namespace Sysavan.Services
         IEnumerator RequestJoining(long groupId, string message, Action<ServiceResponse> callback);
         IEnumerator Search(SearchGroupServiceInput input, Action<ServiceResponse<GroupServiceOutput[]>> callback);
         IEnumerator SendMessage(MessageModel message, Action<ServiceResponse<SendMessageServiceOutput>> callback);
-        void SetCurrentGroupToNull(bool resetAttempt);
+        void SetCurrentGroupToNull(bool resetAttempt = false);
         IEnumerator SetJoiningResult(bool accepted, long groupChatId, Action<ServiceResponse> callback);
     }
 }

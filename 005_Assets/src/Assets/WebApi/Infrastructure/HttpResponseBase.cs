@@ -26,7 +26,7 @@ namespace Sysavan.WebApi.Infrastructure
             isNetworkError = connection.isNetworkError;
             isHttpError = connection.isHttpError;
             httpStatusCode = connection.responseCode;
-            resultCode = ApiResultCode.Succeeded;
+            resultCode = ApiResultCode.Ok;
 
             if (isNetworkError)
             {
@@ -45,7 +45,7 @@ namespace Sysavan.WebApi.Infrastructure
                 result = jsonService.Deserialize<TResult>(bodyText);
                 resultCode = result.code;
 
-                isApiError = !isNetworkError && !isHttpError && (resultCode != ApiResultCode.Succeeded);
+                isApiError = !isNetworkError && !isHttpError && (resultCode != ApiResultCode.Ok);
                 isSucceeded = httpStatusCode == 200 && !isApiError;
 
                 if (isApiError) { errorMessage = result.message; }

@@ -176,11 +176,11 @@ namespace Sysavan.Services
 
                     switch (type)
                     {
-                        case RankedMatchType.Coins:
+                        case RankedMatchType.ByCoin:
                             _accountService.data.coins -= _startupService.gameData.settings.rankedMatchCoins;
                             break;
 
-                        case RankedMatchType.Energy:
+                        case RankedMatchType.ByEnergy:
                             _accountService.data.energies--;
                             break;
                     }
@@ -301,12 +301,12 @@ namespace Sysavan.Services
 
         public Game[] GetPlayingGames()
         {
-            return _games.Where(game => game.state == GameState.Started).ToArray();
+            return _games.Where(game => game.state == GameState.Playing).ToArray();
         }
 
         public void InvalidateIfQuestionsMarkedAsSeen(GameModifiedDate[] gameModifiedDates)
         {
-            var expiredGames = _startupService.gameData.games.Where(g => g.gameState == GameState.Started  // Current game is still playing
+            var expiredGames = _startupService.gameData.games.Where(g => g.gameState == GameState.Playing  // Current game is still playing
                 && !gameModifiedDates.Any(gd => gd.gameId == g.id)).ToList();                               // No modified date reported for this game
 
             foreach(var newGame in expiredGames)

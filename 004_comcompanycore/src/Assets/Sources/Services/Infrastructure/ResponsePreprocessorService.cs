@@ -19,7 +19,7 @@ namespace Sysavan.Services.Infrastructure
 
         public bool Handle(ServiceResponse serviceResponse)
         {
-            if (serviceResponse.httpStatusCode == 401 || serviceResponse.resultCode == ApiResultCode.InvalidAccessToken)
+            if (serviceResponse.httpStatusCode == 401 || serviceResponse.resultCode == ApiResultCode.InvalidToken)
             {
                 Debug.Log("Invalidate AccessToken");
                 _userTokenService.InvalidateAccessToken();

@@ -57,7 +57,7 @@ namespace Sysavan.Services
                 {
                     if (!response.isSucceeded)
                     {
-                        if (!response.isNetworkError && !response.isInternetNotReachable && response.resultCode != Domain.Enums.ApiResultCode.GIVEN_TOKEN_NOT_FOUND)
+                        if (!response.isNetworkError && !response.isInternetNotReachable && response.resultCode != Domain.Enums.ApiResultCode.InvalidToken)
                             if (++_consecutiveGameDataError >= 2)
                                 _gameHelperService.DeleteAllGames();
 

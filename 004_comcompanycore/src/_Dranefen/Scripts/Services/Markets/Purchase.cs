@@ -28,4 +28,43 @@ namespace Sysavan.Services.Markets
                    productId;
         }
     }
+
+    public class Purchase
+    {
+        public string developerPayload { get; internal set; }
+
+        public string orderId { get; internal set; }
+
+        public string originalJson { get; internal set; }
+
+        public string packageName { get; internal set; }
+
+        public string productId { get; internal set; }
+
+        public PurchaseState purchaseState { get; internal set; }
+
+        public long purchaseTime { get; internal set; }
+
+        public string purchaseToken { get; internal set; }
+
+        public string signature { get; internal set; }
+
+        public string type { get; internal set; }
+
+        public override String ToString()
+        {
+            return "<Purchase> productId: " +
+                   productId +
+                   ", orderId: " +
+                   orderId +
+                   ", purchaseState: " +
+                   purchaseState +
+                   ", purchaseTime: " +
+                   purchaseTime +
+                   ", purchaseToken: " +
+                   purchaseToken +
+                   ", developerPayload: " +
+                   developerPayload;
+        }
+    }
 }

@@ -121,7 +121,7 @@ namespace Sysavan.Presentation.Startup
                     {
                         switch (genuineError.GetValueOrDefault())
                         {
-                            case GenuineError.None:
+                            case GenuineError.RunOnEmulator:
                                 var messageBox = DialogBoxManager.Get<MessageBox>()
                                     .Open("خطا", $"نمی‌تونی بازی رو روی شبیه ساز اجرا کنی", Commands.OkCancel, MessageType.Error);
                                 messageBox.onClose += _ =>
@@ -129,9 +129,9 @@ namespace Sysavan.Presentation.Startup
                                     _applicationService.Quit();
                                 };
                                 break;
-                            case GenuineError.GooglePlay:
-                            case GenuineError.Bazaar:
-                            case GenuineError.AppStore:
+                            case GenuineError.InvalidSignature:
+                            case GenuineError.RunByCloner:
+                            case GenuineError.NoValidLockFile:
                                 messageBox = DialogBoxManager.Get<MessageBox>()
                                     .Open("خطا", $"لطفا نسخه اصلی را اجرا کنید", Commands.OkCancel, MessageType.Error);
                                 messageBox.onClose += _ =>
@@ -562,7 +562,7 @@ namespace Sysavan.Presentation.Startup
             var lifetimeBoarder = (int) (TimeSpan.FromDays(2).TotalSeconds);
 
             var validationResult = _accountService.ValidateTokens(lifetimeBoarder);
-            if (validationResult == OAuthTokensValidationResult.NoTokens)
+            if (validationResult == OAuthTokensValidationResult.TokensNotFound)
             {
                 onDone(true);
                 return;

@@ -84,12 +84,12 @@ namespace Sysavan.Services
 				{
 					if (apiResponse.isSucceeded)
 					{
-						if (role == GroupRole.Manager)
+						if (role == GroupRole.Leader)
 						{
-							if (currentGroupUserRole == GroupRole.Manager)
+							if (currentGroupUserRole == GroupRole.Leader)
 							{
 								var member = currentGroup.GetMember(_accountService.userId);
-								member.role = GroupRole.Left;
+								member.role = GroupRole.Officer;
 							}
 						}
 
@@ -162,7 +162,7 @@ namespace Sysavan.Services
 											displayName = _accountService.data.displayName,
 											id = _accountService.userId,
 											level = _accountService.data.level,
-											role = GroupRole.Manager,
+											role = GroupRole.Leader,
 											score = _accountService.data.score
 										}
 									},
@@ -172,7 +172,7 @@ namespace Sysavan.Services
 							};
 
 						currentGroupUserRole =
-								GroupRole.Manager;
+								GroupRole.Leader;
 					}
 
 					callback(

@@ -62,26 +62,26 @@ namespace Sysavan.Services
 		{
 			switch (category)
 			{
-				case Category.math:
-					return QuestionType.math;
-				case Category.analogy:
-					return QuestionType.analogy;
-				case Category.language_correctOrder:
-					return QuestionType.language_correctOrder;
-				case Category.language_patternCompletion:
-					return QuestionType.language_patternCompletion;
-				case Category.language_pairWord:
-					return QuestionType.language_pairWord;
-				case Category.language_homonym:
-					return QuestionType.language_homonym;
-				case Category.language_description:
-					return QuestionType.language_description;
-				case Category.language_conversation:
-					return QuestionType.language_conversation;
-				case Category.multimedia:
-					return QuestionType.multimedia;
+				case Category.MemoryMatrix:
+					return QuestionType.MemoryMatrix;
+				case Category.MemoryMatch:
+					return QuestionType.MemoryMatch;
+				case Category.MemoryWheel:
+					return QuestionType.MemoryWheel;
+				case Category.TripleAddends:
+					return QuestionType.ThreeAddends;
+				case Category.Dissimilar:
+					return QuestionType.Dissimilar;
+				case Category.Maximum:
+					return QuestionType.Maximum;
+				case Category.Symmetry:
+					return QuestionType.Symmetry;
+				case Category.WordTable:
+					return QuestionType.WordsTable;
+				case Category.MakeWord:
+					return QuestionType.MakingWords;
 				default:
-					return QuestionType.normal;
+					return QuestionType.QuadrupleQuestion;
 			}
 		}
 	}

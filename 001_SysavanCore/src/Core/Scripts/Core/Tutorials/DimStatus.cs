@@ -1,0 +1,9 @@
+namespace Sysavan.Core.Tutorials
+{
+    public enum DimStatus
+    {
+        None,
+        Dimming,
+        Dimmed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sysavan.Core.Tutorials
+{
+    public enum TutorialStatus
+    {
+        None,
+        Running,
+        Completed
+    }
+}

@@ -1,0 +1,14 @@
+using System.Linq;
+
+namespace Sysavan.Core
+{
+    public static class StringUtils
+    {
+        public static string StripSurrogatePairs(string value)
+        {
+            if (string.IsNullOrEmpty(value)) return value;
+
+            return new string(value.Where(c => !char.IsSurrogate(c)).ToArray());
+        }
+    }
+}

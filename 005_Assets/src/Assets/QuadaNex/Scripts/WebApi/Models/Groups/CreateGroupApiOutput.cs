@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class CreateGroupApiOutput
+    {
+        public long id { get; set; }
+        public string uniqueId { get; set; }
+    }
+}

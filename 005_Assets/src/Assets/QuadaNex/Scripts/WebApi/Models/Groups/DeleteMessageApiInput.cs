@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class DeleteMessageApiInput
+    {
+        public long groupChatId { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using Sysavan.Domain.Enums;
+
+namespace Sysavan.WebApi.Models.Groups
+{
+    public class GroupApiOutput
+    {
+        public int badge { get; set; }
+        public long id { get; set; }
+        public GroupJoiningState joiningState { get; set; }
+        public int memberCount { get; set; }
+        public string title { get; set; }
+        public int totalScore { get; set; }
+    }
+}

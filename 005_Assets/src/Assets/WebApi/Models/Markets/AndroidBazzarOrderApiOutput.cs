@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Markets
+{
+    public class AndroidBazzarOrderApiOutput
+    {
+        public string developerPayload { get; set; }
+        public string sku { get; set; }
+    }
+}

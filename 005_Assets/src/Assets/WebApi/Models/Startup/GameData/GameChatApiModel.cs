@@ -1,0 +1,8 @@
+namespace Sysavan.WebApi.Models.Startup.GameData
+{
+    public class GameChatApiModel
+    {
+        public int count { get; set; }
+        public long gameId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sysavan.WebApi.Models.Support
+{
+    public class DeleteReportApiInput
+    {
+        public long reportId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Sysavan.WebApi.Models.Users
+{
+    public class UsersByScoreApiOutput
+    {
+        public string avatarPartIds { get; set; }
+        public string displayName { get; set; }
+        public int level { get; set; }
+        public int score { get; set; }
+        public int rank { get; set; }
+        public long userId { get; set; }
+        public int donate { get; set; }
+    }
+}

@@ -1,0 +1,49 @@
+// Stand-in for the game's server: start-up, port setting and the endpoint table.
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+
+namespace GameServer
+{
+    public class Server : IDisposable
+    {
+        public WebApplication app;
+        public State state;
+        public string url;
+
+        public static Server Start(int port, string dataFile = null)
+        {
+            var state = new State(Data.Load(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json")));
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+            var app = builder.Build();
+            var api = new Api(app, state);
+            StartupEndpoints.Map(api);
+            AccountEndpoints.Map(api);
+            ShopsEndpoints.Map(api);
+            LevelsEndpoints.Map(api);
+            app.Start();
+            return new Server { app = app, state = state, url = app.Urls.First() };
+        }
+
+        public void Dispose()
+        {
+            app.StopAsync().GetAwaiter().GetResult();
+            app.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+
+        public static void Main(string[] args)
+        {
+            int i = Array.IndexOf(args, "--port"), d = Array.IndexOf(args, "--data");
+            var port = i >= 0 ? args[i + 1] : Environment.GetEnvironmentVariable("GAMESERVER_PORT") ?? "5080";
+            using var server = Start(int.Parse(port), d >= 0 ? args[d + 1] : null);
+            Console.WriteLine($"GameServer listening on {server.url}");
+            server.app.WaitForShutdown();
+        }
+    }
+}
