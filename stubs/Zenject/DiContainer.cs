@@ -76,7 +76,9 @@ namespace Zenject
 
         public TContract Resolve<TContract>() => (TContract)Resolve(typeof(TContract));
 
-        public object Resolve(Type type, Type whileBuilding = null)
+        public object Resolve(Type type) => Resolve(type, null);
+
+        object Resolve(Type type, Type whileBuilding)
         {
             if (TryResolve(type, out var value)) return value;
             throw new ZenjectException($"Unable to resolve '{type.FullName}'" +

@@ -30,7 +30,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
     }
 
     public sealed partial class Canvas : Behaviour
@@ -56,13 +55,10 @@ namespace UnityEngine
         [SerializeField] RuntimeAnimatorController m_Controller;
         readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
-        public string currentState { get; private set; } = "";
+        string _state = "";
         public void Play(string stateName) => Play(stateName, -1, 0);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0);
-        public void Play(string stateName, int layer, float normalizedTime) => currentState = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) => _state = stateName;
         public void SetBool(string name, bool value) => _bools[name] = value;
-        public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
-        public void SetTrigger(string name) { }
     }
 
     public sealed partial class AudioClip : Object
@@ -81,10 +77,8 @@ namespace UnityEngine
         public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool isPlaying => _playing && isActiveAndEnabled;
         public void Play() => _playing = clip;
-        public void Stop() => _playing = false;
         public void Pause() => _playing = false;
         public void UnPause() => _playing = clip;
-        public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

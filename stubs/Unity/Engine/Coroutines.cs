@@ -49,28 +49,14 @@ namespace UnityEngine
         public override bool keepWaiting => _predicate();
     }
 
-    public sealed partial class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < _until;
-    }
-
     public partial class AsyncOperation : YieldInstruction
     {
         volatile bool _isDone;
         float _progress;
         public virtual bool isDone => _isDone;
         public virtual float progress => _isDone ? 1f : _progress;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal void SetProgress(float p) => _progress = p;
-        internal void Complete()
-        {
-            _isDone = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => _isDone = true;
     }
 }

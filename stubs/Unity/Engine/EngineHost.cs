@@ -37,6 +37,7 @@ namespace UnityEngine
         {
             public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
             public override void Send(SendOrPostCallback d, object state) => d(state);
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         public static bool quitRequested { get; private set; }
@@ -60,7 +61,7 @@ namespace UnityEngine
             while (_posted.TryDequeue(out _)) { }
             while (_commands.TryDequeue(out _)) { }
             _pendingScene = null; _suppress = 0; _lastFrame = -1; quitRequested = false; activeSceneIndex = -1;
-            Time._time = Time._unscaledTime = Time._deltaTime = Time._unscaledDeltaTime = Time._fixedTime = Time._levelLoadTime = 0;
+            Time._time = Time._unscaledTime = Time._deltaTime = Time._unscaledDeltaTime = Time._fixedTime = 0;
             Time._frameCount = 0; Time.timeScale = 1;
             Application.persistentDataPath = persistentDataPath;
             onReset?.Invoke();
@@ -97,7 +98,7 @@ namespace UnityEngine
         static void RunFrame()
         {
             var now = _clock.Elapsed.TotalSeconds;
-            var dt = _lastFrame < 0 ? 1.0 / 60 : Math.Clamp(now - _lastFrame, 0, Time.maximumDeltaTime);
+            var dt = _lastFrame < 0 ? 1.0 / 60 : Math.Clamp(now - _lastFrame, 0, 1.0 / 3);
             _lastFrame = now;
             Time._unscaledDeltaTime = dt; Time._deltaTime = dt * Time.timeScale;
             Time._time += Time._deltaTime; Time._unscaledTime += dt; Time._frameCount++;
@@ -396,7 +397,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
+                Debug.LogError($"Coroutine couldn't be started because the game object '{owner.name}' is inactive!");
                 return null;
             }
             var co = new Coroutine { _owner = owner, _root = routine };
@@ -464,9 +465,6 @@ namespace UnityEngine
             foreach (var i in _invokes) if (i.owner == (object)owner && (name == null || i.name == name)) i.cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            _invokes.Any(i => !i.cancelled && i.owner == (object)owner && (name == null || i.name == name));
-
         static void RunInvokes()
         {
             foreach (var i in _invokes.ToArray())
@@ -500,7 +498,6 @@ namespace UnityEngine
                 if (!go._destroyed && go.transform._parent == null && !go._asset && !go._dontDestroy) DestroyNow(go);
             _starts.RemoveAll(c => c._destroyed);
             activeSceneIndex = index;
-            Time._levelLoadTime = Time._time;
             var start = _objects.Count;
             _suppress++;
             try

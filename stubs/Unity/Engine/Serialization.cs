@@ -196,7 +196,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source._name) { _activeSelf = source._activeSelf, tag = source.tag, layer = source.layer, _deserialized = true };
+            var go = new GameObject(source._name) { _activeSelf = source._activeSelf, _deserialized = true };
             map[source] = go;
             map[source.transform] = go.transform;
             go.transform.CopyFrom(source.transform);

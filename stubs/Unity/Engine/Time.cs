@@ -6,16 +6,13 @@ namespace UnityEngine
 {
     public partial class Time
     {
-        internal static double _time, _unscaledTime, _deltaTime, _unscaledDeltaTime, _fixedTime, _levelLoadTime;
+        internal static double _time, _unscaledTime, _deltaTime, _unscaledDeltaTime, _fixedTime;
         internal static int _frameCount;
         public static float time => (float)_time;
         public static float deltaTime => (float)_deltaTime;
         public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => (float)_unscaledDeltaTime;
-        public static float timeSinceLevelLoad => (float)(_time - _levelLoadTime);
-        public static float fixedTime => (float)_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3;
         public static float timeScale { get; set; } = 1;
         public static int frameCount => _frameCount;
         public static float realtimeSinceStartup => (float)EngineHost._clock.Elapsed.TotalSeconds;
@@ -36,13 +33,11 @@ namespace UnityEngine
             var prefix = Normal(path);
             var list = new List<T>();
             foreach (var pair in EngineHost._resources)
-                if ((prefix == "" || pair.Key == prefix || pair.Key.StartsWith(prefix + "/")) && Pick(pair.Value, typeof(T)) is T t) list.Add(t);
+                if ((prefix == "" || string.Equals(pair.Key, prefix, StringComparison.OrdinalIgnoreCase) || pair.Key.StartsWith(prefix + "/", StringComparison.OrdinalIgnoreCase)) && Pick(pair.Value, typeof(T)) is T t) list.Add(t);
             return list.ToArray();
         }
-        public static Object[] LoadAll(string path) => LoadAll<Object>(path);
 
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         internal static string Normal(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
@@ -66,7 +61,5 @@ namespace UnityEngine.SceneManagement
             EngineHost.RequestScene(sceneBuildIndex, op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(EngineHost.SceneIndex(sceneName));
-        public static int sceneCountInBuildSettings => EngineHost._scenes.Count;
     }
 }

@@ -94,8 +94,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get => _anchorMin; set => _anchorMin = value; }
         public Vector2 anchorMax { get => _anchorMax; set => _anchorMax = value; }
         public Vector2 pivot { get => _pivot; set => _pivot = value; }
-        public Vector2 offsetMin => anchoredPosition - new Vector2(_sizeDelta.x * _pivot.x, _sizeDelta.y * _pivot.y);
-        public Vector2 offsetMax => anchoredPosition + new Vector2(_sizeDelta.x * (1 - _pivot.x), _sizeDelta.y * (1 - _pivot.y));
 
         Vector2 ParentSize => _parent is RectTransform p ? p.rect.size
             : gameObject.GetComponent<Canvas>() ? new Vector2(Screen.width, Screen.height) : Vector2.zero;
