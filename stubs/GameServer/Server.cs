@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -21,12 +23,26 @@ namespace GameServer
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+            builder.Services.AddSignalR();
+            builder.Services.AddSingleton(state);
             var app = builder.Build();
             var api = new Api(app, state);
             StartupEndpoints.Map(api);
             AccountEndpoints.Map(api);
             ShopsEndpoints.Map(api);
             LevelsEndpoints.Map(api);
+            MarketEndpoints.Map(api);
+            AdsEndpoints.Map(api);
+            ProfileEndpoints.Map(api);
+            SupportEndpoints.Map(api);
+            GroupsEndpoints.Map(api);
+            GroupGamesEndpoints.Map(api);
+            HomeEndpoints.Map(api);
+            GamesEndpoints.Map(api);
+            UsersEndpoints.Map(api);
+            GameHub.Map(app, state);
+            app.MapHub<GroupHub>("/signalr/group");
+            state.groupHub = app.Services.GetRequiredService<IHubContext<GroupHub>>();
             app.Start();
             return new Server { app = app, state = state, url = app.Urls.First() };
         }

@@ -42,7 +42,7 @@ namespace GameServer
             settings.encryptedExtraTimeCoins = Api.crypto.Encrypt(data.extraTimeCoins.ToString(), Api.SettingsKey);
             settings.encryptedHelpCoins = Api.crypto.Encrypt(data.helpCoins.ToString(), Api.SettingsKey);
 
-            return Api.Ok(new GameDataApiOutput
+            return Api.Ok(HomeEndpoints.FillGameData(c, new GameDataApiOutput
             {
                 accountDetails = me,
                 allowedSubmitQuestions = data.allowedSubmitQuestions,
@@ -58,12 +58,14 @@ namespace GameServer
                 games = myGames.Where(g => !known.TryGetValue(g.id, out var date) || date < g.gameModifiedDate).ToArray(),
                 gameChats = new GameChatApiModel[0],
                 notFoundGameIds = known.Keys.Where(id => !myGames.Any(g => g.id == id)).ToArray(),
-                notSeenReportCount = new NotSeenReportCountApiModel(),
+                notSeenReportCount = state.NotSeenReportCount(me.id),
                 settings = settings,
+                groupId = state.GroupOfUser(me.id)?.id,
+                hasGroup = state.GroupOfUser(me.id) != null,
                 settingsModifiedDate = data.settingsModifiedDate,
                 levelsModifiedDate = data.levelsModifiedDate,
                 shopsModifiedDate = data.shopsModifiedDate,
-            });
+            }));
         }
 
         static Result SetGenuineError(Call c)

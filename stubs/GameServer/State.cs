@@ -17,7 +17,7 @@ using Sysavan.WebApi.Models.Startup.GameData;
 
 namespace GameServer
 {
-    public class Data
+    public partial class Data
     {
         public StartupDataApiOutput startup;
         public SettingsApiModel settings;
@@ -34,7 +34,7 @@ namespace GameServer
         public static Data Load(string path) => Api.json.Deserialize<Data>(File.ReadAllText(path));
     }
 
-    public class Account
+    public partial class Account
     {
         public AccountDetailsApiModel details;
         public string password, deviceId, lastDeviceId;
@@ -47,7 +47,7 @@ namespace GameServer
         public DateTime expire;
     }
 
-    public class State
+    public partial class State
     {
         public Data data;
         public Dictionary<long, Account> accounts = new Dictionary<long, Account>();

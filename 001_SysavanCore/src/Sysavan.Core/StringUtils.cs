@@ -4,7 +4,7 @@ namespace Sysavan.Core
 {
     public static class StringUtils
     {
-        public static string StripSurrogatePairs(string value)
+        public static string StripSurrogatePairs(this string value)
         {
             if (string.IsNullOrEmpty(value)) return value;
 

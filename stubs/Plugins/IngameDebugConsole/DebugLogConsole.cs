@@ -8,8 +8,19 @@ using UnityEngine;
 
 namespace IngameDebugConsole
 {
+    // The console window's command line: a submitted line runs as a console command.
     public class DebugLogManager : MonoBehaviour
     {
+        [SerializeField] TMPro.TMP_InputField commandInputField;
+
+        void Awake() => commandInputField.onEndEdit.AddListener(OnSubmitCommand);
+
+        void OnSubmitCommand(string command)
+        {
+            if (string.IsNullOrWhiteSpace(command)) return;
+            commandInputField.text = "";
+            DebugLogConsole.ExecuteCommand(command);
+        }
     }
 
     public static class DebugLogConsole

@@ -204,9 +204,13 @@ namespace Sysavan.Domain.Enums
 
     public enum PageIndex
     {
-        Page1 = 1,
-        Page2 = 2,
-        Page3 = 3,
-        Page4 = 4,
+        First = 1,
+        Second = 2,
+        Third = 3,
+        Fourth = 4,
+        Home = First,
+        History = Second,
+        TwoHistory = Third,
+        ThreeHistory = Fourth,
     }
 }

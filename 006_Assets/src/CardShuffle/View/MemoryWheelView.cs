@@ -11,9 +11,13 @@ using Zenject;
 
 namespace Sysavan.MiniGames.View
 {
-    public class WheelItemView : MonoBehaviour
+    public class MemoryWheelItemView : MonoBehaviour
     {
         public Image Picture;
+        public Image Forground;
+        public Sprite Correct;
+        public Sprite Wrong;
+        public Sprite Missing;
 
         int _pictureId;
         public int PictureId
@@ -25,6 +29,17 @@ namespace Sysavan.MiniGames.View
                 Picture.sprite = CardPicture.SpritePicture(_pictureId);
             }
         }
+
+        public void SetValues(int pictureId, Vector2 endPosition, MemoryWheelButtonState state)
+        {
+            PictureId = pictureId;
+            Forground.sprite = state == MemoryWheelButtonState.Correct ? Correct : state == MemoryWheelButtonState.Wrong ? Wrong : Missing;
+            Forground.gameObject.SetActive(state != MemoryWheelButtonState.Active && state != MemoryWheelButtonState.Deactive);
+        }
+
+        public void SetPosition(Vector2 position) => ((RectTransform)transform).anchoredPosition = position;
+
+        public void SetActive(bool active) => gameObject.SetActive(active);
     }
 
     public class MemoryWheelView : GameView

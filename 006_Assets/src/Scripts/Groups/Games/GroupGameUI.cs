@@ -32,7 +32,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
         public GroupGameStatusUI groupGameStatusUI;
         public Button historyButton;
         public RectTransform topBar;
-        public SwitchButton volunteerSwitch;
+        public SliderButton volunteerSwitch;
         
         private IApplicationService _applicationService;
         
@@ -107,7 +107,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
         private void Awake()
         {
             instance = this;
-            volunteerSwitch.onSwitch += active =>
+            volunteerSwitch.onValueChanged += active =>
             {
                 AudioPlayer.instance.Play("AudioClick");
                 SetVolunteerState(active);
@@ -293,7 +293,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
                     return true;
                 }
 
-                if (serviceResponse.resultCode == ApiResultCode.GROUP_GAME_DOES_NOT_EXIST)
+                if (serviceResponse.resultCode == ApiResultCode.GameNotFound)
                 {
                     GetGroupGameState();
 
@@ -342,17 +342,17 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
 
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.ACCESS_DENIED:
+                    case ApiResultCode.PermissionNotAllowed:
                         messageBoxResult = _serviceRunner.Prompt("دسترسی این کار رو نداری",
                             RetryMode.NoRetry, MessageType.Warning);
                         break;
 
-                    case ApiResultCode.YOU_CANT_INITIATE_GROUP_GAME:
+                    case ApiResultCode.AlreadyDone:
                         messageBoxResult = _serviceRunner.Prompt("کاربر دیگه‌ای جستجوی بازی گروهی رو شروع کرده",
                             RetryMode.NoRetry, MessageType.Warning);
                         break;
 
-                    case ApiResultCode.GROUP_GAME_USER_RESTRICTION:
+                    case ApiResultCode.UserNotFoundInGroup:
                         _serviceRunner.Prompt("یکی از کاربرها مجاز به بازی گروهی نیست",
                             RetryMode.NoRetry, MessageType.Warning).onClose += GetGroupGameState;
                         return true;
@@ -404,7 +404,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
             }
 
             this.groupGameStatus = groupGameStatus;
-            volunteerSwitch.active = groupStateServiceOutput.userReadyState;
+            volunteerSwitch.SetValueSilently(groupStateServiceOutput.userReadyState);
 
             switch (groupGameStatus)
             {

@@ -206,11 +206,11 @@ namespace Sysavan.Presentation.HomePage.Dialogs
 
                     onDemoteDone?.Invoke();
                 }
-                else if (response.resultCode == ApiResultCode.NotGroupMember)
+                else if (response.resultCode == ApiResultCode.NotFound)
                 {
                     onUserNotFoundInGroup?.Invoke();
                 }
-                else if (response.resultCode == ApiResultCode.NotAllowed)
+                else if (response.resultCode == ApiResultCode.PermissionNotAllowed)
                 {
                     onPermissionNotAllowed?.Invoke();
                 }
@@ -276,11 +276,11 @@ namespace Sysavan.Presentation.HomePage.Dialogs
                 {
                     onKickDone?.Invoke();
                 }
-                else if (response.resultCode == ApiResultCode.NotGroupMember)
+                else if (response.resultCode == ApiResultCode.NotFound)
                 {
                     onUserNotFoundInGroup?.Invoke();
                 }
-                else if (response.resultCode == ApiResultCode.NotAllowed)
+                else if (response.resultCode == ApiResultCode.PermissionNotAllowed)
                 {
                     onPermissionNotAllowed?.Invoke();
                 }
@@ -326,11 +326,11 @@ namespace Sysavan.Presentation.HomePage.Dialogs
 
                     onPromoteDone?.Invoke();
                 }
-                else if (response.resultCode == ApiResultCode.NotGroupMember)
+                else if (response.resultCode == ApiResultCode.NotFound)
                 {
                     onUserNotFoundInGroup?.Invoke();
                 }
-                else if (response.resultCode == ApiResultCode.NotAllowed)
+                else if (response.resultCode == ApiResultCode.PermissionNotAllowed)
                 {
                     onPermissionNotAllowed?.Invoke();
                 }

@@ -133,7 +133,7 @@ namespace Sysavan.Presentation.HomePage.Dialogs
                     case ApiResultCode.NotFound:
                         promptResult = _serviceRunner.Prompt("کد دعوت نامعتبره", RetryMode.NoRetry, MessageType.Info);
                         break;
-                    case ApiResultCode.NotAllowed:
+                    case ApiResultCode.PermissionNotAllowed:
                         promptResult = _serviceRunner.Prompt("استفاده از این کد دعوت ممکن نیست", RetryMode.NoRetry, MessageType.Info);
                         break;
                     default:

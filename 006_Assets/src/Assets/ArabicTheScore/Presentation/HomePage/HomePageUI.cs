@@ -264,7 +264,7 @@ namespace Sysavan.Presentation.HomePage {
 
                 MessageBoxResult messageBoxResult;
 
-                if (gameDataResponse.resultCode == ApiResultCode.DoubleUserConnectionError) {
+                if (gameDataResponse.resultCode == ApiResultCode.AlreadyLoggedIn) {
                     messageBoxResult = _serviceRunner.Prompt(
                         "امکان ورود همزمان دو کاربر با یک حساب وجود نداره",
                         RetryMode.RetryOrQuit,

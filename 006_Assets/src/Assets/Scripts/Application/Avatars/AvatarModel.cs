@@ -1,5 +1,3 @@
-using Sysavan.Domain.Entities;
-using Sysavan.Domain.Entities.Avatar;
 
 namespace Sysavan.Presentation.Avatars
 {

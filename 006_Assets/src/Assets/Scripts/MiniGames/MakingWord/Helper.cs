@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -29,7 +30,8 @@ namespace Sysavan.MiniGames.MakingWord
 
         private bool IsCorrectWord()
         {
-            return MakingWord.CheckIsCorrectWord(MakingWord.Model.rightWords[Random.Range(0, MakingWord.Model.rightWords.Length)]);
+            var words = MakingWord.Model.rightWords.Except(MakingWord.userAnswers).ToArray();
+            return MakingWord.CheckIsCorrectWord(words[Random.Range(0, words.Length)]);
         }
         #endregion
     }

@@ -117,7 +117,7 @@ namespace Sysavan.Presentation.Avatars
 		}
 
 		public void Set(long userId, string displayName, string avatarPartIds, float normalizedExperience, int level,
-			int score)
+			int score = 0)
 		{
 			displayNameView.Set(userId, displayName);
 			experience = normalizedExperience;

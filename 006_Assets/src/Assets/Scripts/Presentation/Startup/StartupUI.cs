@@ -177,7 +177,7 @@ namespace Sysavan.Presentation.Startup
                 }
                 
                 MessageBoxResult promptBox;
-                if (gameDataResponse.resultCode == ApiResultCode.DuplicateLogin)
+                if (gameDataResponse.resultCode == ApiResultCode.AlreadyLoggedIn)
                     promptBox = _serviceRunner.Prompt(msg: "امکان ورود همزمان دو کاربر با یک حساب وجود نداره", mode: RetryMode.RetryOrQuit, messageType: MessageType.Error);
                 else
                     promptBox = _serviceRunner.Prompt(gameDataResponse,

@@ -53,8 +53,8 @@ namespace Sysavan.MiniGames.View
             _answer = answer;
             _answerModel = String.IsNullOrEmpty(answer.serializedAnswer) ? null : _jsonService.Deserialize<Multichoice.AnswerModel>(answer.serializedAnswer);
             _questionModel = questionModel;
-            SetValues();
             ReportButton.gameObject.SetActive(HomePageUI.current.GetActiveRootPage().GetType() != typeof(GroupContainerUI));
+            SetValues();
         }
 
         private void SetValues()

@@ -17,8 +17,8 @@ namespace Sysavan.MiniGames.View
                                            (QuestionModel.answers.Length != _answerModel.Answers.Count && RightAnswered());
 
         private Question _questionModel;
-        public List<MirrorView> VerticalSymmetries;
-        public List<MirrorView> HorizontalSymmetries;
+        public List<Mirror> VerticalSymmetries;
+        public List<Mirror> HorizontalSymmetries;
         public List<PointView> Points;
         private Answer _answer;
         

@@ -7,12 +7,12 @@ namespace Sysavan.Presentation.HomePage.Shops
         public int id;
         public int price;
         public int spriteId;
-        public ShopItemModel(int id, int amount, int price, int spriteId, ShopItemCategory category)
+        public ShopItemModel(int id, int amount, int price, int pictureId, ShopItemCategory category)
         {
             this.id = id;
             this.amount = amount;
             this.price = price;
-            this.spriteId = spriteId;
+            this.spriteId = pictureId;
             this.category = category;
         }
     }

@@ -1,7 +1,6 @@
 using Sysavan.AvatarTest;
 using Sysavan.Core;
 using Sysavan.Core.Dialogs;
-using Sysavan.Domain.Shops.Shop;
 using Sysavan.Domain.Enums;
 using Sysavan.Presentation.Audios;
 using Sysavan.Presentation.ServiceRunners;
@@ -727,7 +726,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
                             return true;
                         }
 
-                        if (response.resultCode == ApiResultCode.ProductAlreadyPurchased)
+                        if (response.resultCode == ApiResultCode.PurchaseAlreadyVerified)
                         {
                             _marketService.ConsumeProduct(sku, null, null);
                             onDone(true, details);

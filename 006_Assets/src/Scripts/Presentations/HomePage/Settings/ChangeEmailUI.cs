@@ -93,7 +93,7 @@ namespace Sysavan.Presentation.HomePage.Settings
                         return true;
                     }
 
-                    var result = resultResponse.resultCode == ApiResultCode.AccountEmailAlreadyRegistered
+                    var result = resultResponse.resultCode == ApiResultCode.EmailAlreadyTaken
                         ? _serviceRunner.Prompt("این ایمیل قبلا توسط کابر دیگه‌ای ثبت شده", RetryMode.NoRetry,
                             MessageType.Error)
                         : _serviceRunner.Prompt(resultResponse, RetryMode.NoRetry);

@@ -99,7 +99,7 @@ namespace Sysavan.Presentation.HomePage.Settings
                 MessageBoxResult result = null;
                 result = resultResponse.resultCode switch
                 {
-                    ApiResultCode.AccountInvalidEmailOrPassword => _serviceRunner.Prompt("نام کاربری یا کلمه عبور معتبر نیست",
+                    ApiResultCode.InvalidPassword => _serviceRunner.Prompt("نام کاربری یا کلمه عبور معتبر نیست",
                         RetryMode.RetryOrQuit, MessageType.Error),
                     _ => _serviceRunner.Prompt(resultResponse, RetryMode.RetryOrQuit)
                 };

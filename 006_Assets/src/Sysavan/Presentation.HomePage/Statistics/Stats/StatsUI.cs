@@ -267,35 +267,35 @@ namespace Sysavan.Presentation.HomePage.Statistics.Stats
         {
             switch (category)
             {
-                case Category.Divisors:
-                case Category.Origins:
-                case Category.UnEscapes:
-                case Category.Trends:
-                case Category.Extensions:
-                case Category.Arithmetics:
-                case Category.Magnitudes:
-                case Category.Reductions:
-                case Category.Modulos:
-                case Category.Angles:
-                case Category.Formula:
-                case Category.Shapes:
-                case Category.Movements:
-                case Category.Symmetries:
-                case Category.Fraction:
-                case Category.Balance:
-                case Category.Logic:
+                case Category.TVShow:
+                case Category.Tourism:
+                case Category.Food:
+                case Category.Religion:
+                case Category.Geography:
+                case Category.History:
+                case Category.Technology:
+                case Category.Literature:
+                case Category.Science:
+                case Category.Music:
+                case Category.Sport:
+                case Category.CultureAndArt:
+                case Category.Cinema:
+                case Category.Football:
+                case Category.BrandAndModel:
+                case Category.English:
+                case Category.VideoGame:
                     return Subject.Information;
-                case Category.Serie:
-                case Category.Colors:
-                case Category.Sequence:
+                case Category.MemoryMatrix:
+                case Category.MemoryMatch:
+                case Category.MemoryWheel:
                     return Subject.Memory;
-                case Category.Observation:
-                case Category.Word:
-                case Category.Repetition:
-                case Category.Count:
+                case Category.TripleAddends:
+                case Category.Dissimilar:
+                case Category.Maximum:
+                case Category.Symmetry:
                     return Subject.Focus;
-                case Category.Chance:
-                case Category.Dice:
+                case Category.WordTable:
+                case Category.MakeWord:
                     return Subject.Guess;
                 default:
                     throw new System.ArgumentOutOfRangeException(nameof(category));
@@ -305,35 +305,35 @@ namespace Sysavan.Presentation.HomePage.Statistics.Stats
         {
             switch (category)
             {
-                case Category.Divisors:
-                case Category.Origins:
-                case Category.UnEscapes:
-                case Category.Trends:
-                case Category.Extensions:
-                case Category.Arithmetics:
-                case Category.Magnitudes:
-                case Category.Reductions:
-                case Category.Modulos:
-                case Category.Angles:
-                case Category.Formula:
-                case Category.Shapes:
-                case Category.Movements:
-                case Category.Symmetries:
-                case Category.Fraction:
-                case Category.Balance:
-                case Category.Logic:
+                case Category.TVShow:
+                case Category.Tourism:
+                case Category.Food:
+                case Category.Religion:
+                case Category.Geography:
+                case Category.History:
+                case Category.Technology:
+                case Category.Literature:
+                case Category.Science:
+                case Category.Music:
+                case Category.Sport:
+                case Category.CultureAndArt:
+                case Category.Cinema:
+                case Category.Football:
+                case Category.BrandAndModel:
+                case Category.English:
+                case Category.VideoGame:
                     return InformationParent;
-                case Category.Serie:
-                case Category.Colors:
-                case Category.Sequence:
+                case Category.MemoryMatrix:
+                case Category.MemoryMatch:
+                case Category.MemoryWheel:
                     return MemoryParent;
-                case Category.Observation:
-                case Category.Word:
-                case Category.Repetition:
-                case Category.Count:
+                case Category.TripleAddends:
+                case Category.Dissimilar:
+                case Category.Maximum:
+                case Category.Symmetry:
                     return FocusParent;
-                case Category.Chance:
-                case Category.Dice:
+                case Category.WordTable:
+                case Category.MakeWord:
                     return GuessParent;
                 default:
                     throw new System.ArgumentOutOfRangeException(nameof(category));

@@ -106,7 +106,7 @@ namespace Sysavan.Presentation.HomePage.Home.ChangeDisplayName
             _serviceRunner.Run(_shopsService.BuyRenameAbility(delegate (ServiceResponse response)
             {
                 serviceResponse = response;
-            }), showProgressIndicator: false, AsyncTaskPriority.High).onFinish += delegate
+            }), progress: false, AsyncTaskPriority.High).onFinish += delegate
             {
                 if (serviceResponse.isHandled)
                 {
@@ -149,7 +149,7 @@ namespace Sysavan.Presentation.HomePage.Home.ChangeDisplayName
             _serviceRunner.Run(_accountService.ChangeDisplayName(text, delegate (ServiceResponse response)
             {
                 serviceResponse = response;
-            }), showProgressIndicator: false, AsyncTaskPriority.High).onFinish += delegate
+            }), progress: false, AsyncTaskPriority.High).onFinish += delegate
             {
                 if (serviceResponse.isHandled)
                 {

@@ -162,7 +162,7 @@ namespace Sysavan.Presentation.HomePage.Groups
                 if (serviceResponse.isHandled) return true;
 
                 if (serviceResponse.isSucceeded ||
-                    serviceResponse.resultCode == Domain.Enums.ApiResultCode.DataNotFound)
+                    serviceResponse.resultCode == Domain.Enums.ApiResultCode.AlreadyDone)
                 {
                     onDone();
 

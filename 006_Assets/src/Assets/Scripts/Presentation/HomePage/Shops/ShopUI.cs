@@ -1,6 +1,5 @@
 using Sysavan.Core;
 using Sysavan.Core.Dialogs;
-using Sysavan.Domain.Shops.Shop;
 using Sysavan.Presentation.Applications;
 using Sysavan.Presentation.ServiceRunners;
 using Sysavan.Services;
@@ -519,7 +518,7 @@ namespace Sysavan.Presentation.HomePage.Shops
                         DialogBoxManager.Get<MessageBox>().Open("پیغام", "از خرید شما متشکریم");
                         return true;
                     }
-                    if (serviceResonpse.resultCode == Domain.Enums.ApiResultCode.DuplicateVerifyPurchaseResult)
+                    if (serviceResonpse.resultCode == Domain.Enums.ApiResultCode.PurchaseAlreadyVerified)
                     {
                         _marketService.ConsumeProduct(sku, null, null);
                         onDone(true);

@@ -100,7 +100,7 @@ namespace Sysavan.Presentation.HomePage.Settings
                     MessageBoxResult messageBoxResult = null;
                     switch (serviceResponse.resultCode)
                     {
-                        case ApiResultCode.Unauthorized:
+                        case ApiResultCode.InvalidPassword:
                             messageBoxResult = this._serviceRunner.Prompt("نام کاربری یا کلمه عبور معتبر نیست",
                                 RetryMode.RetryOrQuit,
                                 MessageType.Warning);
@@ -213,7 +213,7 @@ namespace Sysavan.Presentation.HomePage.Settings
                     MessageBoxResult messageBoxResult = null;
                     switch (serviceResponse.resultCode)
                     {
-                        case ApiResultCode.UsernameIsDuplicated:
+                        case ApiResultCode.EmailAlreadyTaken:
                             messageBoxResult = this._serviceRunner.Prompt("این ایمیل قبلا توسط کابر دیگه\u200Cای ثبت شده",
                                 RetryMode.NoRetry,
                                 MessageType.Warning);

@@ -90,7 +90,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                     return true;
                 }
 
-                if (serviceResponse.resultCode == ApiResultCode.NoSeasonOrWeek)
+                if (serviceResponse.resultCode == ApiResultCode.GameNotFound)
                 {
                     onError?.Invoke(serviceResponse.resultCode);
                     return true;
@@ -401,11 +401,11 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                 else
                     switch (serviceResponse.resultCode)
                     {
-                        case ApiResultCode.NoSeasonOrWeek:
-                        case ApiResultCode.InvalidParameter:
+                        case ApiResultCode.GameNotFound:
+                        case ApiResultCode.NotFound:
                             onError?.Invoke(serviceResponse.resultCode);
                             break;
-                        case ApiResultCode.PlayerHasExceededAllowedLimit:
+                        case ApiResultCode.Full:
                             onError?.Invoke(serviceResponse.resultCode);
                             break;
 
@@ -497,11 +497,11 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                 {
                     switch (Response.resultCode)
                     {
-                        case ApiResultCode.NoSeasonOrWeek:
-                        case ApiResultCode.InvalidParameter:
+                        case ApiResultCode.GameNotFound:
+                        case ApiResultCode.NotFound:
                             onError?.Invoke(Response.resultCode);
                             break;
-                        case ApiResultCode.PlayerHasExceededAllowedLimit:
+                        case ApiResultCode.Full:
                             _serviceRunner.Prompt("تو همه نوبتهای خودت رو بازی کردی", RetryMode.NoRetry, MessageType.Error)
                                 .onClose = () => { onError?.Invoke(Response.resultCode); };
                             break;

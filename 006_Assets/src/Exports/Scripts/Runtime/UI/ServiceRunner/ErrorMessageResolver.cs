@@ -25,7 +25,7 @@ namespace Sysavan.Presentation.ServiceRunners
 
             if (serviceResponse.isHttpError)
             {
-                if (serviceResponse.resultCode == ApiResultCode.BadRequest && !string.IsNullOrWhiteSpace(serviceResponse.errorMessage))
+                if (serviceResponse.resultCode == ApiResultCode.GeneralError && !string.IsNullOrWhiteSpace(serviceResponse.errorMessage))
                 {
                     return serviceResponse.errorMessage;
                 }
@@ -35,7 +35,7 @@ namespace Sysavan.Presentation.ServiceRunners
 
             switch (serviceResponse.resultCode)
             {
-                case ApiResultCode.BusinessError:
+                case ApiResultCode.GeneralError:
                     return serviceResponse.errorMessage;
                 default:
                     return "متاسفانه خطایی رخ داده";

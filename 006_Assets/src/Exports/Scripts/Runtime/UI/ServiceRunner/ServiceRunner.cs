@@ -13,16 +13,16 @@ namespace Sysavan.Presentation.ServiceRunners
 
         ProgressBox _currentProgressBox;
 
-        public MessageBoxResult Prompt(string message, RetryMode retryModeOnError, MessageType messageType = MessageType.Ok)
+        public MessageBoxResult Prompt(string msg, RetryMode mode = RetryMode.NoRetry, MessageType messageType = MessageType.Ok)
         {
-            message = SuffixRetryText(message, retryModeOnError);
-            var buttonCount = retryModeOnError == RetryMode.NoRetry ? 9 : 14;
+            msg = SuffixRetryText(msg, mode);
+            var buttonCount = mode == RetryMode.NoRetry ? 9 : 14;
             var messageBox = DialogBoxManager.Get<MessageBox>()
-                .Open("خطا", message, buttonCount, messageType);
-            return new MessageBoxResult(messageBox, retryModeOnError);
+                .Open("خطا", msg, buttonCount, messageType);
+            return new MessageBoxResult(messageBox, mode);
         }
 
-        public MessageBoxResult Prompt(ServiceResponse response, RetryMode retryModeOnError)
+        public MessageBoxResult Prompt(ServiceResponse response, RetryMode retryModeOnError = RetryMode.NoRetry)
         {
             var message = SuffixRetryText(_errorMessageResolver.Resolve(response), retryModeOnError);
             var buttonCount = retryModeOnError == RetryMode.NoRetry ? 9 : 14;
@@ -31,16 +31,16 @@ namespace Sysavan.Presentation.ServiceRunners
             return new MessageBoxResult(messageBox, retryModeOnError);
         }
 
-        public AsyncTask Run(System.Collections.IEnumerator job, bool silentMode = false, AsyncTaskPriority priority = AsyncTaskPriority.High)
+        public AsyncTask Run(System.Collections.IEnumerator service, bool progress = false, AsyncTaskPriority priority = AsyncTaskPriority.High)
         {
-            OnRunning(silentMode, priority);
+            OnRunning(progress, priority);
 
-            if (priority == AsyncTaskPriority.High && !silentMode && !_currentProgressBox)
+            if (priority == AsyncTaskPriority.High && !progress && !_currentProgressBox)
             {
                 ShowProgressBox();
             }
 
-            return _queue.Enqueue(job, silentMode, priority);
+            return _queue.Enqueue(service, progress, priority);
         }
 
         public AsyncTask RunAsLowPriority(System.Func<System.Collections.IEnumerator> job)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sysavan.Services.Models.Startup.GameData.Shops;
 using UnityEngine;
 
 namespace Sysavan.Presentation.Avatars {

@@ -11,7 +11,6 @@ using Sysavan.Presentation.HomePage.Home.GameStatus.RoundListViews.TurnStates;
 using Sysavan.Presentation.HomePage.Home.Questions;
 using Sysavan.Presentation.ServiceRunners;
 using Sysavan.Services;
-using Sysavan.Services.GameRulesSystem;
 using Sysavan.Services.Infrastructure;
 using UnityEngine;
 using Zenject;
@@ -97,7 +96,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
                     return true;
                 }
 
-                if (serviceResponse.resultCode == ApiResultCode.Timeout)
+                if (serviceResponse.resultCode == ApiResultCode.GameTimeIsUp)
                 {
                     _serviceRunner.Prompt("وقتت تموم شد", RetryMode.NoRetry, MessageType.Info).onClose += () => { UpdateGame(null); };
                     return true;
@@ -266,13 +265,13 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.FriendlyMatchIsNotFinished:
+                    case ApiResultCode.FriendlyGameAlreadyExists:
                         messageBoxTask = _serviceRunner.Prompt("یک بازی تمام نشده با این کاربر داری", RetryMode.NoRetry, MessageType.Info);
                         break;
-                    case ApiResultCode.Forbidden:
+                    case ApiResultCode.FriendlyGameBlocked:
                         messageBoxTask = _serviceRunner.Prompt("این کاربر بازی دوستانه رو مسدود کرده", RetryMode.NoRetry, MessageType.Info);
                         break;
-                    case ApiResultCode.DuplicateRequest:
+                    case ApiResultCode.RequestIsPending:
                         messageBoxTask = _serviceRunner.Prompt("درخواست در انتظار تایید است", RetryMode.NoRetry, MessageType.Info);
                         break;
                     default:
@@ -441,7 +440,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
                 if (serviceResponse.isSucceeded)
                 {
-                    if (game.type == GameType.SilentModePch && game.GetLatestRound().roundNumber == GameRoundNumber.RoundThree)
+                    if (game.type == GameType.SilentModePch && game.GetLatestRound().roundNumber == GameRoundNumber.Three)
                         gameStatusUI.homePageUI.IsSkippingGameData = true;
 
                     _hasSubmittedAnswersAlready = true;
@@ -451,7 +450,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
                     return true;
                 }
 
-                if (serviceResponse.resultCode == ApiResultCode.Timeout)
+                if (serviceResponse.resultCode == ApiResultCode.GameTimeIsUp)
                 {
                     _serviceRunner.Prompt("وقتت تموم شد", RetryMode.NoRetry, MessageType.Info).onClose += () => { onDone(); };
                     return true;
@@ -520,7 +519,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
             var selectedCategory = round.GetSelectedCategory();
             var isLastRound = game.GetLatestRound().roundNumber == round.roundNumber;
 
-            var isGameCompleted = game.state != GameStates.OnGoing;
+            var isGameCompleted = game.state != GameState.Playing;
 
             var userRightAnswers = userGameAnswers == null
                 ? new bool[0]

@@ -452,7 +452,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
                 MessageBoxResult messageBoxResult = null;
 
-                if (serviceResponse.resultCode == ApiResultCode.InvalidArgument)
+                if (serviceResponse.resultCode == ApiResultCode.SendMessageFailed)
                     messageBoxResult = _serviceRunner.Prompt(serviceResponse.errorMessage, RetryMode.NoRetry,
                         MessageType.Warning);
                 else

@@ -5,6 +5,7 @@ using Sysavan.Domain.Enums;
 using Sysavan.Presentation.Applications;
 using Sysavan.Presentation.Audios;
 using Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile;
+using Sysavan.Presentation.HomePage.Groups.Ranking;
 using Sysavan.Presentation.ServiceRunners;
 using Sysavan.Services;
 using Sysavan.Services.Infrastructure;

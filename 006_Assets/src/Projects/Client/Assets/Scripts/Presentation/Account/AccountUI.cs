@@ -266,7 +266,7 @@ namespace Sysavan.Presentation.Account
         }
 
         var resultCode = serviceResponse.resultCode;
-        if (resultCode == ApiResultCode.InvalidCredential)
+        if (resultCode == ApiResultCode.InvalidPassword)
         {
           _serviceRunner.Prompt("نام کاربری یا کلمه عبور معتبر نیست", RetryMode.NoRetry, MessageType.Error);
         }
@@ -309,7 +309,7 @@ namespace Sysavan.Presentation.Account
           }
 
           var resultCode = serviceResponse.resultCode;
-          if (resultCode == ApiResultCode.InvalidCredential)
+          if (resultCode == ApiResultCode.InvalidPassword)
           {
             _serviceRunner.Prompt("نام کاربری یا کلمه عبور معتبر نیست", RetryMode.NoRetry, MessageType.Error);
           }
@@ -373,7 +373,7 @@ namespace Sysavan.Presentation.Account
         }
 
         MessageBoxResult messageBoxResult;
-        if (serviceResponse.resultCode == ApiResultCode.IdentityNotFound)
+        if (serviceResponse.resultCode == ApiResultCode.InvalidUser)
           messageBoxResult = _serviceRunner.Prompt("ایمیل وارد شده اشتباهه", RetryMode.NoRetry, MessageType.Error);
         else
           messageBoxResult = _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrQuit);

@@ -105,7 +105,7 @@ namespace Sysavan.Presentation.HomePage.Dialogs.DailyRewardDialog
                 MessageBoxResult promptResult;
 
                 switch (result.resultCode) {
-                    case ApiResultCode.DailyRewardHasClaimed:
+                    case ApiResultCode.AlreadyDone:
                         promptResult = _serviceRunner.Prompt("زمان دریافت جایزه تموم شد",
                             RetryMode.NoRetry, MessageType.Info);
                         break;

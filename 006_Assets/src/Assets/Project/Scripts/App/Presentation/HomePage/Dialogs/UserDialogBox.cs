@@ -307,15 +307,15 @@ namespace Sysavan.Presentation.HomePage.Dialogs
 
                                     switch (result.resultCode)
                                     {
-                                        case ApiResultCode.GameStillInProgress:
+                                        case ApiResultCode.FriendlyGameAlreadyExists:
                                             retry = _serviceRunner.Prompt("یک بازی تمام نشده با این کاربر داری", RetryMode.NoRetry, MessageType.WARNING);
 
                                             break;
-                                        case ApiResultCode.GameRequestBlockedByOtherUser:
+                                        case ApiResultCode.FriendlyGameBlocked:
                                             retry = _serviceRunner.Prompt("این کاربر بازی دوستانه رو مسدود کرده", RetryMode.NoRetry, MessageType.WARNING);
 
                                             break;
-                                        case ApiResultCode.GameRequestIsAlreadyInProgress:
+                                        case ApiResultCode.RequestIsPending:
                                             retry = _serviceRunner.Prompt("درخواست در انتظار تایید است", RetryMode.NoRetry, MessageType.WARNING);
 
                                             break;

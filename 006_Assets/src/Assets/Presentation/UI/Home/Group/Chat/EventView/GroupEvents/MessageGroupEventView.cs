@@ -82,7 +82,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                     return true;
                 }
 
-                if (serviceResponse.isSucceeded || serviceResponse.resultCode == ApiResultCode.GroupEventNotFound)
+                if (serviceResponse.isSucceeded || serviceResponse.resultCode == ApiResultCode.AlreadyDone)
                 {
                     Dismiss();
                     return true;
@@ -91,7 +91,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                 MessageBoxResult result;
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.GroupDeleteMessagePermissionNotAllowed:
+                    case ApiResultCode.PermissionNotAllowed:
                         result = _serviceRunner.Prompt("دسترسی این کار رو نداری");
                         onPermissionNotAllowed?.Invoke();
                         break;
@@ -141,7 +141,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                     return true;
                 }
 
-                if (serviceResponse.resultCode == ApiResultCode.GroupEventNotFound)
+                if (serviceResponse.resultCode == ApiResultCode.AlreadyDone)
                 {
                     Dismiss();
                     return true;
@@ -150,7 +150,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                 MessageBoxResult result;
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.GroupMessageAlreadyReported:
+                    case ApiResultCode.ChatAlreadyReported:
                         result = _serviceRunner.Prompt("قبلا گزارش شده");
                         break;
                     default:

@@ -153,10 +153,10 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                 MessageBoxResult result;
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.GroupDonationNotEligible:
+                    case ApiResultCode.PermissionNotAllowed:
                         result = _serviceRunner.Prompt("امروز دیگه نمیتونی به این شخص اهدا کنی");
                         return true;
-                    case ApiResultCode.GroupDonationCapacityReached:
+                    case ApiResultCode.Full:
                         tempData.donationCapacity = 2;
                         groupService.currentGroup.events.Find(c => c.id == tempId).data = tempData;
                         UpdateUI();

@@ -94,14 +94,14 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                 MessageBoxResult result;
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.GroupEventNotFound:
+                    case ApiResultCode.AlreadyDone:
                         Dismiss();
                         return true;
-                    case ApiResultCode.GroupAcceptRequestPermissionNotAllowed:
+                    case ApiResultCode.PermissionNotAllowed:
                         result = _serviceRunner.Prompt("دسترسی این کار رو نداری");
                         onPermissionNotAllowed?.Invoke();
                         break;
-                    case ApiResultCode.GroupFull:
+                    case ApiResultCode.Full:
                         result = _serviceRunner.Prompt("ظرفیت این گروه پر شده");
                         break;
                     default:

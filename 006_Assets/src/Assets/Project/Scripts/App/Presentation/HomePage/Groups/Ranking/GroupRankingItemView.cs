@@ -1,4 +1,5 @@
 using Sysavan.Presentation.GroupViews;
+using Sysavan.Presentation.HomePage.Dialogs;
 using Sysavan.Presentation.HomePage.Groups.Browse.Search;
 using EnhancedUI.EnhancedScroller;
 using TMPro;

@@ -1,4 +1,5 @@
 using Sysavan.Presentation.GroupViews;
+using Sysavan.Presentation.HomePage.Dialogs;
 using EnhancedUI.EnhancedScroller;
 using System;
 using System.Collections.Generic;

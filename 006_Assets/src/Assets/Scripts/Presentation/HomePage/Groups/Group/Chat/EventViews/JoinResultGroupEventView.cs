@@ -24,13 +24,13 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews {
                 case GroupJoiningStatus.Accepted:
                     caption = "درخواست پیوستن {0} به گروه تایید شد";
                     break;
-                case GroupJoiningStatus.Declined:
+                case GroupJoiningStatus.Rejected:
                     caption = "درخواست پیوستن {0} به گروه رد شد";
                     break;
-                case GroupJoiningStatus.Occurred:
+                case GroupJoiningStatus.UserIsInGroup:
                     caption = "عضویت {0} قبلا تایید شده";
                     break;
-                case GroupJoiningStatus.FromOtherGroup:
+                case GroupJoiningStatus.UserIsInAnotherGroup:
                     caption = "{0} در گروه دیگری است";
                     break;
             }

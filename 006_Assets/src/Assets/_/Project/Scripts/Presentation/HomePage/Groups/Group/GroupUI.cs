@@ -80,7 +80,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group
                             }
                         }
 
-                        else if (serviceResponse.resultCode == ApiResultCode.GroupDoesNotExist)
+                        else if (serviceResponse.resultCode == ApiResultCode.AlreadyDone)
                         {
                             _serviceRunner.Prompt("چنین گروهی وجود نداره", RetryMode.NoRetry)
                                 .onClose = groupContainerUI.ResetPagesToDefaultState;
@@ -119,7 +119,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group
                             }
                         }
 
-                        else if (serviceResponse.resultCode == ApiResultCode.GroupDoesNotExist)
+                        else if (serviceResponse.resultCode == ApiResultCode.AlreadyDone)
                         {
                             _serviceRunner.Prompt("چنین گروهی وجود نداره", RetryMode.NoRetry)
                                 .onClose = groupContainerUI.ResetPagesToDefaultState;
@@ -156,15 +156,15 @@ namespace Sysavan.Presentation.HomePage.Groups.Group
 
                                 switch (serviceResponse.output.state)
                                 {
-                                    case GroupGameState.WaitForUsersSelection:
+                                    case GroupGameState.Idle:
                                         groupGameUI.Open(this, GroupGameStatus.SelectUsers,
                                             serviceResponse.output);
                                         break;
-                                    case GroupGameState.SearchForMatches:
+                                    case GroupGameState.Searching:
                                         groupGameUI.Open(this,
                                             GroupGameStatus.Search, serviceResponse.output);
                                         break;
-                                    case GroupGameState.Play:
+                                    case GroupGameState.HasGame:
                                         groupGameUI.Open(this,
                                             GroupGameStatus.ActiveGame, serviceResponse.output);
                                         break;

@@ -89,7 +89,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Search
                     MessageBoxResult messageBoxResult = null;
                     switch (serviceResponse.resultCode)
                     {
-                        case ApiResultCode.ServiceGroupGameAlreadyStopped:
+                        case ApiResultCode.AlreadyDone:
                             _serviceRunner.Prompt(
                                 "کاربر دیگه‌ای جستجوی بازی گروهی رو لغو کرده",
                                 RetryMode.NoRetry,
@@ -98,7 +98,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Search
 
                             break;
 
-                        case ApiResultCode.ServiceNotAuthorized:
+                        case ApiResultCode.PermissionNotAllowed:
                             messageBoxResult = _serviceRunner.Prompt(
                                 "دسترسی این کار رو نداری",
                                 RetryMode.NoRetry,

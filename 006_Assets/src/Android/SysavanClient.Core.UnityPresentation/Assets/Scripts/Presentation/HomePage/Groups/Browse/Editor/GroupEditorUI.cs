@@ -7,7 +7,6 @@ using Sysavan.Core;
 using Sysavan.Core.Dialogs;
 using Sysavan.Core.Views;
 using Sysavan.Domain.Enums;
-using Sysavan.Presentation.Texts;
 using Sysavan.Services;
 using Sysavan.Services.Infrastructure;
 using Sysavan.Services.Models.Groups;
@@ -193,7 +192,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Browse.Editor
                     return true;
                 }
 
-                if(serviceResponse.resultCode == ApiResultCode.GroupCreationRequestCreated)
+                if(serviceResponse.resultCode == ApiResultCode.YouAreInAnotherGroup)
                 {
                     _serviceRunner.Prompt("درخواست قبلیت برای عضویت به گروه پذیرفته شد").onClose = () =>
                     {
@@ -222,7 +221,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Browse.Editor
         }
         private void EditGroup()
         {
-            if (_groupService.currentGroupUserRole == GroupRole.GroupMember)
+            if (_groupService.currentGroupUserRole == GroupRole.Member)
             {
                 _serviceRunner.Prompt("دسترسی این کار رو نداری");
                 return;
@@ -263,7 +262,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Browse.Editor
                 MessageBoxResult error = null;
                 switch (serviceResponse.resultCode)
                 {
-                    case ApiResultCode.OnlyGMHasAccess:
+                    case ApiResultCode.PermissionNotAllowed:
                         error = _serviceRunner.Prompt("دسترسی این کار رو نداری");
                         onPermissionNotAllowed?.Invoke();
 

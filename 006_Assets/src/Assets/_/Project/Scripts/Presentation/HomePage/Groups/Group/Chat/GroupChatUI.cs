@@ -8,7 +8,6 @@ using Sysavan.Presentation.HomePage.Groups.Group.Chat.Scroller;
 using Sysavan.Presentation.ServiceRunners;
 using Sysavan.Services;
 using Sysavan.Services.Infrastructure;
-using Sysavan.Services.Infrastructure.Extensions;
 using Sysavan.Services.Models.Groups;
 using Sysavan.Services.Models.Groups.Events;
 using Sysavan.Services.Models.Messaging;

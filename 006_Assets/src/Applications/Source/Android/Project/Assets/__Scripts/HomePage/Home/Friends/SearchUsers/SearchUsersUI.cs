@@ -1,5 +1,4 @@
 using Sysavan.Core.Views.Tabs;
-using Sysavan.Core.Textures;
 using UnityEngine;
 using Sysavan.Services;
 using TMPro;

@@ -1,4 +1,4 @@
-namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile;
+namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile {
 
 using Sysavan.Services;
 using Sysavan.Services.Models.Groups;
@@ -66,10 +66,10 @@ public class GroupMemeberItemView : EnhancedScrollerCellView
     {
         _data = data;
         userInfoView.Set(
-            id: data.id,
+            userId: data.id,
             displayName: data.displayName,
             avatarPartIds: data.avatarPartIds,
-            avatarFadeInDuration: 0,
+            normalizedExperience: 0,
             level: data.level,
             score: data.score
         );
@@ -105,4 +105,5 @@ public class GroupMemeberItemView : EnhancedScrollerCellView
            onClick?.Invoke(this);
         });
     }
+}
 }

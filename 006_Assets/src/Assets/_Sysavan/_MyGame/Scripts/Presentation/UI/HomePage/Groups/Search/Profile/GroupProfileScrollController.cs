@@ -1,4 +1,4 @@
-namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile;
+namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile {
 
 using System;
 using System.Collections.Generic;
@@ -78,4 +78,5 @@ public class GroupProfileScrollController : MonoBehaviour, IEnhancedScrollerDele
     { 
         return data != null ? data.Count : 0;
     }
+}
 }

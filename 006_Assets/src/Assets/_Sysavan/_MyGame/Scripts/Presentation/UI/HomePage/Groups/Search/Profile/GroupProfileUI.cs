@@ -1,4 +1,4 @@
-namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile;
+namespace Sysavan.Presentation.HomePage.Groups.Browse.Search.Profile {
 
 using System.Collections.Generic;
 using UnityEngine;
@@ -181,7 +181,7 @@ public class GroupProfileUI : Page
                 return true;
             }
             
-            if(serviceResponse.resultCode == ApiResultCode.RequestedJoinIsAlreadyAccepted)
+            if(serviceResponse.resultCode == ApiResultCode.YouAreInAnotherGroup)
             {
                 _serviceRunner.Prompt(
                     "درخواست قبلیت برای عضویت به گروه پذیرفته شد",
@@ -197,19 +197,19 @@ public class GroupProfileUI : Page
             MessageBoxResult messageBoxResult = null;
             switch (serviceResponse.resultCode)
             {
-                case ApiResultCode.GroupCapacityIsFull:
+                case ApiResultCode.Full:
                     messageBoxResult = _serviceRunner.Prompt("ظرفیت این گروه پر شده", RetryMode.NoRetry, MessageType.Error);
                     break;
 
-                case ApiResultCode.UserLevelIsLessThanMininmumLevelToJoin:
+                case ApiResultCode.InsufficientLevel:
                     messageBoxResult = _serviceRunner.Prompt("برای عضویت باید سطحت بالاتر باشه", RetryMode.NoRetry, MessageType.Error);
                     break; 
 
-                case ApiResultCode.UserScoreIsLessThanMininmumScoreToJoin:
+                case ApiResultCode.InsufficientScore:
                     messageBoxResult = _serviceRunner.Prompt("برای عضویت باید امتیازت بالاتر باشه", RetryMode.NoRetry, MessageType.Error);
                     break; 
 
-                case ApiResultCode.GroupJoinStateHasBeenChanged:
+                case ApiResultCode.InvalidGroupJoiningState:
                     messageBoxResult = _serviceRunner.Prompt("وضعیت ورود در گروه تغییر کرده", RetryMode.NoRetry, MessageType.Error);
                     break;
             }
@@ -223,7 +223,7 @@ public class GroupProfileUI : Page
 
             switch (serviceResponse.resultCode)
             {
-                case ApiResultCode.GroupIsNotfound:
+                case ApiResultCode.AlreadyDone:
                     messageBoxResult = _serviceRunner.Prompt(
                         "چنین گروهی وجود نداره",
                         RetryMode.NoRetry,
@@ -262,7 +262,7 @@ public class GroupProfileUI : Page
 
     private void LeaveGroup()
     {
-        if(_groupService.currentGroupUserRole == GroupRole.Chief)
+        if(_groupService.currentGroupUserRole == GroupRole.Leader)
         {
             if(_groupService.currentGroup?.memberCount > 1)
             {
@@ -303,7 +303,7 @@ public class GroupProfileUI : Page
                     return true;
                 }
 
-                if(serviceResponse.resultCode == ApiResultCode.NotAllowed)
+                if(serviceResponse.resultCode == ApiResultCode.PermissionNotAllowed)
                 {
                      _serviceRunner.Prompt(
                         "تا زمانی که کاربر دیگه‌ای در گروه باشه مدیر گروه نمی‌تونه از گروه خارج بشه",
@@ -402,10 +402,10 @@ public class GroupProfileUI : Page
         if(refreshMemberListView)
             PopulateMemberListView(_group.members);
          
-        joinButton.gameObject.SetActive(viewMode == GroupProfileViewMode.ViewAndJoin && _group.joiningState == GroupJoiningState.Free);
-        requestJoinButton.gameObject.SetActive(viewMode == GroupProfileViewMode.ViewAndJoin && _group.joiningState == GroupJoiningState.Request);
+        joinButton.gameObject.SetActive(viewMode == GroupProfileViewMode.ViewAndJoin && _group.joiningState == GroupJoiningState.Open);
+        requestJoinButton.gameObject.SetActive(viewMode == GroupProfileViewMode.ViewAndJoin && _group.joiningState == GroupJoiningState.RequestOnly);
         leaveButton.gameObject.SetActive(viewMode == GroupProfileViewMode.Edit);
-        editButton.gameObject.SetActive(viewMode == GroupProfileViewMode.Edit && _groupService.currentGroupUserRole != GroupRole.Normal);
+        editButton.gameObject.SetActive(viewMode == GroupProfileViewMode.Edit && _groupService.currentGroupUserRole != GroupRole.Member);
     }
 
     private void RequestJoinGroup(string message, Action onDone)
@@ -432,7 +432,7 @@ public class GroupProfileUI : Page
                 return true;
             }
 
-            if(serviceResponse.resultCode == ApiResultCode.RequestedJoinIsAlreadyAccepted)
+            if(serviceResponse.resultCode == ApiResultCode.YouAreInAnotherGroup)
             {
                 _serviceRunner.Prompt(
                     "درخواست قبلیت برای عضویت به گروه پذیرفته شد",
@@ -445,19 +445,19 @@ public class GroupProfileUI : Page
             MessageBoxResult messageBoxResult = null;
             switch (serviceResponse.resultCode)
             {
-                case ApiResultCode.GroupCapacityIsFull:
+                case ApiResultCode.Full:
                     messageBoxResult = _serviceRunner.Prompt("ظرفیت این گروه پر شده", RetryMode.NoRetry, MessageType.Error);
                     break;
 
-                case ApiResultCode.UserLevelIsLessThanMininmumLevelToJoin:
+                case ApiResultCode.InsufficientLevel:
                     messageBoxResult = _serviceRunner.Prompt("برای عضویت باید سطحت بالاتر باشه", RetryMode.NoRetry, MessageType.Error);
                     break;
 
-                case ApiResultCode.UserScoreIsLessThanMininmumScoreToJoin:
+                case ApiResultCode.InsufficientScore:
                     messageBoxResult = _serviceRunner.Prompt("برای عضویت باید امتیازت بالاتر باشه", RetryMode.NoRetry, MessageType.Error);
                     break;
 
-                case ApiResultCode.GroupJoinStateHasBeenChanged:
+                case ApiResultCode.InvalidGroupJoiningState:
                     messageBoxResult = _serviceRunner.Prompt("وضعیت ورود در گروه تغییر کرده", RetryMode.NoRetry, MessageType.Error);
                     break;
             }
@@ -471,7 +471,7 @@ public class GroupProfileUI : Page
 
             switch (serviceResponse.resultCode)
             {
-                case ApiResultCode.GroupIsNotfound:
+                case ApiResultCode.AlreadyDone:
                     messageBoxResult = _serviceRunner.Prompt(
                         "چنین گروهی وجود نداره",
                         RetryMode.NoRetry,
@@ -563,7 +563,7 @@ public class GroupProfileUI : Page
                 return true;
             }
 
-            if(serviceResponse.resultCode == ApiResultCode.GroupIsNotfound)
+            if(serviceResponse.resultCode == ApiResultCode.AlreadyDone)
             {
                 Close();
                 onGroupIsMissing?.Invoke(_group.id);
@@ -605,4 +605,5 @@ public enum GroupProfileViewMode
     Edit,
     ViewOnly,
     ViewAndJoin
+}
 }

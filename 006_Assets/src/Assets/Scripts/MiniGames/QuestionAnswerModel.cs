@@ -1,0 +1,6 @@
+namespace Sysavan.MiniGames
+{
+    public class QuestionAnswerModel
+    {
+    }
+}

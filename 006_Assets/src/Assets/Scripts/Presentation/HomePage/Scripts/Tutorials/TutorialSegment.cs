@@ -1,0 +1,9 @@
+namespace Sysavan.Presentation.HomePage.Tutorials
+{
+    public enum TutorialSegment
+    {
+        None,
+        SegmentOne,
+        SegmentTwo
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sysavan.Presentation.HomePage.Shops
+{
+    public enum ShopViewType
+    {
+        Auto,
+        Coins,
+        Energies,
+        Vip
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.Presentation.ServiceRunners
+{
+    public enum AsyncTaskPriority
+    {
+        Low,
+        High
+    }
+}

@@ -1,0 +1,8 @@
+namespace Sysavan.Presentation.Notifications
+{
+    public enum NotificationColor
+    {
+        Green,
+        Red
+    }
+}

@@ -1,0 +1,11 @@
+namespace Sysavan.Presentation.HomePage.Shops
+{
+    public enum ShopItemCategory
+    {
+        CoinsPack,
+        EnergyPack,
+        VipPack,
+        StickerPack,
+        FitnessPlan
+    }
+}

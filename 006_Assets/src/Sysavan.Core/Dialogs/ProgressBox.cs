@@ -1,0 +1,6 @@
+namespace Sysavan.Core.Dialogs
+{
+    public class ProgressBox : DialogBox
+    {
+    }
+}

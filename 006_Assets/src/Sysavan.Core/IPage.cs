@@ -1,0 +1,9 @@
+namespace Sysavan.Core
+{
+    public interface IPage
+    {
+        PageStack stack { get; }
+
+        void Close();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Sysavan.Core
+{
+    public class PageStack : Stack<IPage>
+    {
+        public int depth => Count;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Sysavan.Core.Views
+{
+    public interface IItemView
+    {
+        void RegisterOnClick(Action onClick);
+    }
+}
