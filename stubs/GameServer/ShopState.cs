@@ -107,12 +107,15 @@ namespace GameServer
 
         public bool ConfirmEmail(long userId, string code = null)
         {
-            var account = accounts.GetValueOrDefault(userId);
-            if (account?.emailConfirmationCode == null || code != null && code != account.emailConfirmationCode)
-                return false;
-            account.details.emailConfirmed = true;
-            account.emailConfirmationCode = null;
-            return true;
+            lock (this)
+            {
+                var account = accounts.GetValueOrDefault(userId);
+                if (account?.emailConfirmationCode == null || code != null && code != account.emailConfirmationCode)
+                    return false;
+                account.details.emailConfirmed = true;
+                account.emailConfirmationCode = null;
+                return true;
+            }
         }
 
         public void RevokeTokens(long userId)

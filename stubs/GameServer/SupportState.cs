@@ -41,13 +41,16 @@ namespace GameServer
 
         public bool ReplyToReport(long reportId, string reply)
         {
-            var report = reports.FirstOrDefault(r => r.id == reportId);
-            if (report == null)
-                return false;
-            report.reply = reply;
-            report.replySeen = false;
-            GameHub.PushToUser(this, report.userId, "ReportReplied", (int)report.type);
-            return true;
+            lock (this)
+            {
+                var report = reports.FirstOrDefault(r => r.id == reportId);
+                if (report == null)
+                    return false;
+                report.reply = reply;
+                report.replySeen = false;
+                GameHub.PushToUser(this, report.userId, "ReportReplied", (int)report.type);
+                return true;
+            }
         }
 
         public NotSeenReportCountApiModel NotSeenReportCount(long userId)
@@ -73,24 +76,27 @@ namespace GameServer
 
         public bool ReviewInformativeGame(long id, bool accepted, string rejectReason = null)
         {
-            var entry = informativeGames.FirstOrDefault(g => g.game.id == id && g.game.state == VerificationState.Pending);
-            if (entry == null)
-                return false;
-            var game = entry.game;
-            game.state = accepted ? VerificationState.Accepted : VerificationState.Rejected;
-            game.rejectReason = accepted ? null : rejectReason;
-            if (!accepted)
-                return true;
-            accounts[entry.userId].details.coins += data.settings.accepetedQuestionCoinsReward;
-            GameHub.PushToUser(this, entry.userId, "UserDetailsUpdated", UserDetails(entry.userId));
-            if (!data.questions.TryGetValue(game.category, out var questions))
-                data.questions[game.category] = questions = new JArray();
-            questions.Add(JObject.FromObject(new
+            lock (this)
             {
-                id = data.questions.Values.SelectMany(q => q).Max(q => (int?)q["id"] ?? 0) + 1, time = 20, game.question,
-                game.choiceA, game.choiceB, game.choiceC, game.choiceD, answerKey = (int)game.answerKey
-            }));
-            return true;
+                var entry = informativeGames.FirstOrDefault(g => g.game.id == id && g.game.state == VerificationState.Pending);
+                if (entry == null)
+                    return false;
+                var game = entry.game;
+                game.state = accepted ? VerificationState.Accepted : VerificationState.Rejected;
+                game.rejectReason = accepted ? null : rejectReason;
+                if (!accepted)
+                    return true;
+                accounts[entry.userId].details.coins += data.settings.accepetedQuestionCoinsReward;
+                GameHub.PushToUser(this, entry.userId, "UserDetailsUpdated", UserDetails(entry.userId));
+                if (!data.questions.TryGetValue(game.category, out var questions))
+                    data.questions[game.category] = questions = new JArray();
+                questions.Add(JObject.FromObject(new
+                {
+                    id = data.questions.Values.SelectMany(q => q).Max(q => (int?)q["id"] ?? 0) + 1, time = 20, game.question,
+                    game.choiceA, game.choiceB, game.choiceC, game.choiceD, answerKey = (int)game.answerKey
+                }));
+                return true;
+            }
         }
     }
 }

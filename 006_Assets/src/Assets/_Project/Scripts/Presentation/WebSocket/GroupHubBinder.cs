@@ -83,7 +83,7 @@ namespace Sysavan.Presentation.WebSocket
 
         bool CheckIfGameSearchStarted(GroupEventServiceOutput model)
         {
-            if (model.type != GroupEventType.OnGameSearchStarted)
+            if (model.type != GroupEventType.GroupGameSearching)
                 return false;
 
             _groupContainerUI.RepopulateChatListView();
@@ -106,7 +106,7 @@ namespace Sysavan.Presentation.WebSocket
 
         bool CheckIfGameSearchStopped(GroupEventServiceOutput model)
         {
-            if (model.type != GroupEventType.OnGameSearchStopped)
+            if (model.type != GroupEventType.GroupGameStopSearching)
                 return false;
 
             _groupContainerUI.RepopulateChatListView();
@@ -124,7 +124,7 @@ namespace Sysavan.Presentation.WebSocket
 
         bool CheckIfGameStarted(GroupEventServiceOutput model)
         {
-            if (model.type != GroupEventType.GameStarted)
+            if (model.type != GroupEventType.GroupGameStarted)
                 return false;
 
             _groupContainerUI.RepopulateChatListView();

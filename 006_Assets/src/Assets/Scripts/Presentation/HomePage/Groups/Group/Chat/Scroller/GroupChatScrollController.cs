@@ -181,7 +181,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.Scroller {
         /// <summary>
         /// Scroll to last element
         /// </summary>
-        public void Reload(List<GroupEventServiceOutput> data, bool keepScrollPosition) {
+        public void Reload(List<GroupEventServiceOutput> data, bool keepScrollPosition = false) {
             _data = data;
             if (_data is null) _viewHeight.ClearDynamicHeightCache();
             _data?.ForEach(d => _viewHeight.Calculate(d));

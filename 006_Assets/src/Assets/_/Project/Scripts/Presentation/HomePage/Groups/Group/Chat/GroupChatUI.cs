@@ -327,7 +327,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat
                                             level = _accountService.data.level
                                         }
                                     },
-                                    type = GroupEventType.MessageSent,
+                                    type = GroupEventType.Message,
                                     createdDate = ServerTime.now,
                                     id = serviceResponse.output.id
                                 });

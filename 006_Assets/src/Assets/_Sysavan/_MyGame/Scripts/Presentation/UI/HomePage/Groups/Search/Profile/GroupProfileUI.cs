@@ -121,7 +121,7 @@ public class GroupProfileUI : Page
             parent: this,
             title: _group.title,
             description: _group.description,
-            badgeIndex: _group.badge,
+            badgeId: _group.badge,
             joinState: _group.joiningState,
             province: _group.province,
             minLevel: _group.minLevelToJoin,
@@ -385,11 +385,11 @@ public class GroupProfileUI : Page
     private void Refresh(bool refreshMemberListView)
     { 
         groupInfoView.Set(
-            title: _group.title,
+            displayName: _group.title,
             badgeId: _group.badge,
-            score: _group.totalScore,
-            joinedPlayersCount: _group.memberCount,
-            winsCount: -1
+            totalScore: _group.totalScore,
+            memberCount: _group.memberCount,
+            onlineMemberCount: -1
         );
         joiningStateText.text = _group.joiningState.GetDisplayName();
         minLevelToJoinText.text = _group.minLevelToJoin.ToString();
