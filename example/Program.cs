@@ -27,7 +27,7 @@ namespace Example
         }
     }
 
-    public static class Host
+    public static partial class Host
     {
         // Unity reads assets by its serializer's rules: [Serializable] classes by their fields.
         static readonly JsonSerializerSettings AssetFormat = new JsonSerializerSettings
@@ -59,6 +59,8 @@ namespace Example
             Prefab<MessageBox>("Dialogs/MessageBox");
             Prefab<ProgressBox>("Dialogs/Progressbox");
             Prefab<LoginBox>("Dialogs/LoginBox");
+            foreach (var sticker in new[] { "0_-1000", "1_1", "1_2", "1_3", "1_4", "2_5", "2_6", "2_7", "2_8" })
+                EngineHost.RegisterResource("Stickers/sticker_" + sticker, new Sprite { name = "sticker_" + sticker });
 
             EngineHost.AddScene("StartupUI", StartupScene);
             EngineHost.AddScene("AccountUI", AccountScene);
@@ -80,12 +82,6 @@ namespace Example
             var ui = new GameObject("AccountUI").AddComponent<AccountUI>();
             ui.guestAccountListViewPanel = Child(ui.gameObject, "guestAccountListViewPanel");
             ui.guestAccountListViewContainer = Child(ui.guestAccountListViewPanel, "guestAccountListViewContainer").transform;
-        }
-
-        static void HomeScene()
-        {
-            new GameObject("HomePageUI");
-            Debug.Log("Scene 2 (HomePageUI) loaded");
         }
 
         static T Asset<T>() where T : ScriptableObject

@@ -17,9 +17,10 @@ namespace GameServer
         public State state;
         public string url;
 
-        public static Server Start(int port, string dataFile = null)
+        // A given state makes a restart of the same server (tests: the server goes away and comes back).
+        public static Server Start(int port, string dataFile = null, State state = null)
         {
-            var state = new State(Data.Load(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json")));
+            state ??= new State(Data.Load(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json")));
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");

@@ -57,7 +57,10 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                output.WriteLine("error: " + ((e as TargetInvocationException)?.InnerException ?? e));
+                // As Unity's event system does with an input handler's exception, it is also logged as unhandled.
+                var thrown = (e as TargetInvocationException)?.InnerException ?? e;
+                output.WriteLine("error: " + thrown);
+                Debug.LogException(thrown);
             }
             return true;
         }

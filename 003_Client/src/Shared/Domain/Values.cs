@@ -111,6 +111,10 @@ namespace Sysavan.Domain.Enums
         FirstPlayerTimeIsUp = 1,
         SecondPlayerTimeIsUp = 2,
         Finished = 3,
+        Running = Playing,
+        TimeOutLose = FirstPlayerTimeIsUp,
+        TimeOutTie = SecondPlayerTimeIsUp,
+        ShowingScore = Finished,
     }
 
     public enum GameType
@@ -120,6 +124,9 @@ namespace Sysavan.Domain.Enums
         
         [DisplayName("بازی دوستانه")]
         Friendly = 1,
+        BetOnMatch = Ranked,
+        SilentModePch = Ranked,
+        Instant = Friendly,
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ namespace Sysavan.Domain.Games
     public enum ResultLostCause
     {
         TimesUp,
+        YourTimesUp = TimesUp,
         LessPoints
     }
 }

@@ -5,6 +5,7 @@ namespace Sysavan.Domain.Games
         Playing,
         Won,
         Lost,
-        Tied
+        Tied,
+        Tie = Tied
     }
 }

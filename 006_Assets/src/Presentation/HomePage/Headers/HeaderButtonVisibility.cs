@@ -11,6 +11,7 @@ namespace Sysavan.Presentation.HomePage.Headers
     Vip = 4,
     Back = 8,
     Help = 16,
+    ChallengeCode = 32,
     AllExceptHelp = Coins | Energies | Vip | Back,
     AllExceptBack = Coins | Energies | Vip
   }

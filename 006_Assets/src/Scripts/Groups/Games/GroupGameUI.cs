@@ -84,7 +84,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
 
                 if (serviceResponse.isSucceeded)
                 {
-                    UpdateUI(serviceResponse.output.state, serviceResponse.output);
+                    UpdateUI((GroupGameStatus) serviceResponse.output.state, serviceResponse.output);
                     return true;
                 }
 

@@ -2,7 +2,7 @@ namespace Sysavan.Core.Tutorials
 {
     public enum TutorialStatus
     {
-        None,
+        Building,
         Running,
         Completed
     }

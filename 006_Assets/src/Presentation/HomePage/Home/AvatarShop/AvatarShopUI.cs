@@ -17,6 +17,7 @@ using Sysavan.Presentation.HomePage.Home.GameMenu;
 using Sysavan.Presentation.HomePage.Home.GameStatus;
 using Sysavan.Presentation.Applications;
 using Sysavan.Services.Markets;
+using Sysavan.Services.Models.Market;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

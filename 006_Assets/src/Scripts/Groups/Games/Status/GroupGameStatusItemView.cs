@@ -26,7 +26,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
 
         private IGroupGameService _groupGameService;
 
-        private Action<(Category category, long myRoundId, long competitorRoundId)> _onStarsClick;
+        private Action<(Category category, long roundId, long userId)> _onStarsClick;
         private GroupGameStatusViewMode _viewMode;
 
         [Header("ListView")]
@@ -52,7 +52,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
         }
 
         public void Set(IList<UserModel> users, GroupGameStatusItemModel dataModel, GroupGameStatusViewMode viewMode,
-            Action onPlayButtonClick, Action<(Category category, long myRoundId, long competitorRoundId)> onStarsClick)
+            Action onPlayButtonClick, Action<(Category category, long roundId, long userId)> onStarsClick)
         {
             _viewMode = viewMode;
             _onStarsClick = onStarsClick;
@@ -158,7 +158,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                 {
                     view = view ?? _diContainer.InstantiatePrefab(itemViewPrefab, listViewContainer)
                         .GetComponent<GroupGameStatusSubroundView>();
-                    view.Set(item, tuple => { _onStarsClick((category, tuple.myRoundId, tuple.competitorRoundId)); });
+                    view.Set(item, tuple => { _onStarsClick((category, tuple.roundId, tuple.userId)); });
                     return view;
                 },
                 (item, view) =>

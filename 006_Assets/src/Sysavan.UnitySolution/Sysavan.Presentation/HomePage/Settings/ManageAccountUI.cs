@@ -4,6 +4,7 @@ using Sysavan.Presentation.Applications;
 using Sysavan.Presentation.Audios;
 using Sysavan.Presentation.ServiceRunners;
 using Sysavan.Services;
+using Sysavan.Services.Infrastructure;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Sysavan.Core;
+using Sysavan.Core.Views.BottomNavigations;
 using Sysavan.Presentation.Applications;
 using Sysavan.Presentation.HomePage.Groups.Browse;
 using Sysavan.Presentation.HomePage.Groups.Group;

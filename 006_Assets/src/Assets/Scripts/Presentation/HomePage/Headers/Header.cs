@@ -1,5 +1,6 @@
 using System;
 using Sysavan.Core.Dialogs;
+using Sysavan.Core.Views.BottomNavigations;
 using Sysavan.Presentation.HomePage.Shops;
 using Sysavan.Services;
 using Sysavan.Services.Infrastructure;

@@ -112,19 +112,19 @@ namespace Sysavan.Presentation.HomePage.Dialogs
             }
             _groupBadgeListView = new ListView<GroupBadgeItem, GroupBadgeItemView>
             (
-                data: groupBadges,
-                addCellCallback: (item, view) =>
+                items: groupBadges,
+                renderItem: (item, view) =>
                 {
                     view = view ?? _diContainer.InstantiatePrefab(groupBadgeItemViewPrefab, groupBadgeListViewContainer).GetComponent<GroupBadgeItemView>();
                     view.Set(item.badgeId, item.selected);
 
                     return view;
                 },
-                removeCellCallback: (item, view) =>
+                disposeItem: (item, view) =>
                 {
                     Destroy(view.gameObject);
                 },
-                onItemViewClick: (item) =>
+                onPress: (item) =>
                 {
                     onSelect?.Invoke(item.badgeId);
                 }
