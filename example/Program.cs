@@ -46,6 +46,7 @@ namespace Example
 
             settings = Asset<SysavanGameSettingsInstaller>();
             settings.serverSettings.hostAddress = $"http://127.0.0.1:{serverPort}";
+            settings.serverSettings.pingAddress = settings.serverSettings.hostAddress + "/";
             var projectContext = Prefab<ProjectContext>(ProjectContext.ProjectContextResourcePath);
             projectContext.monoInstallers.Add(projectContext.gameObject.AddComponent<ServicesInstaller>());
             projectContext.scriptableObjectInstallers.AddRange(new ScriptableObjectInstaller[]

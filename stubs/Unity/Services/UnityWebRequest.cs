@@ -108,14 +108,6 @@ namespace UnityEngine.Networking
                 _isDone = true;
                 return _operation;
             }
-            if (!message.RequestUri.IsLoopback)
-            {
-                // This host's player has no network but 127.0.0.1: other hosts are not reached.
-                message.Dispose();
-                Fail("Cannot resolve destination host");
-                _isDone = true;
-                return _operation;
-            }
             Task.Run(() => Run(message));
             return _operation;
         }

@@ -7,5 +7,6 @@ namespace Sysavan.WebApi.Infrastructure
     {
         public string apiVersion;
         public string hostAddress;
+        public string pingAddress = "https://www.google.com";
     }
 }
