@@ -60,8 +60,8 @@ namespace Example
             Prefab<MessageBox>("Dialogs/MessageBox");
             Prefab<ProgressBox>("Dialogs/Progressbox");
             Prefab<LoginBox>("Dialogs/LoginBox");
-            foreach (var sticker in new[] { "0_-1000", "1_1", "1_2", "1_3", "1_4", "2_5", "2_6", "2_7", "2_8" })
-                EngineHost.RegisterResource("Stickers/sticker_" + sticker, new Sprite { name = "sticker_" + sticker });
+            foreach (var sticker in new[] { "x_-1000_-1000", "x_1_1", "x_1_2", "x_1_3", "x_1_4", "x_2_5", "x_2_6", "x_2_7", "x_2_8" })
+                EngineHost.RegisterResource("Stickers/" + sticker, new Sprite { name = sticker });
 
             EngineHost.AddScene("StartupUI", StartupScene);
             EngineHost.AddScene("AccountUI", AccountScene);

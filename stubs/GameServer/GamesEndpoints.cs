@@ -429,7 +429,7 @@ namespace GameServer
             var other = Other(g, me.id);
             var m = s.matches[g.id];
             var error = other == 0 ? "هنوز حریفی نداری"
-                : string.IsNullOrWhiteSpace(input.message) ? "پیام خالیه"
+                : string.IsNullOrWhiteSpace(input.message) || IsEmptyText(input.message) ? "پیام خالیه"
                 : me.chatBlocked ? "گفتگوی شما بخاطر رفتار نامناسب مسدود شده"
                 : !me.chatEnabled ? "گفتگو برای تو غیر فعاله"
                 : m.chatBlockedBy.Contains(me.id) ? "گفتگو رو مسدود کردی"
@@ -441,6 +441,13 @@ namespace GameServer
             m.unread[other] = m.unread.GetValueOrDefault(other) + 1;
             GameHub.PushToUser(s, other, "GameMessage", g.id, input.message);
             return Api.Ok();
+        }
+
+        static bool IsEmptyText(string message)
+        {
+            var model = Api.json.Deserialize<Sysavan.Services.Models.Messaging.MessageModel>(message);
+            return model.type == Sysavan.Services.Models.Messaging.MessageType.Text
+                && string.IsNullOrWhiteSpace(Api.json.Deserialize<Sysavan.Services.Models.Messaging.TextModel>(model.value).text);
         }
 
         static Result BlockGameChat(Call c)

@@ -13,6 +13,10 @@ namespace GameServer
 {
     public static class HomeEndpoints
     {
+        // The pictures a real server keeps (news images): a blank 1x1 PNG for each path (missing art).
+        public static readonly byte[] BlankPng = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mNkYAAAAAYAAjCB0C8AAAAASUVORK5CYII=");
+
         public static void Map(Api api)
         {
             api.Post("Rewards/ClaimDailyReward", ClaimDailyReward);

@@ -39,6 +39,7 @@ namespace GameServer
             GroupsEndpoints.Map(api);
             GroupGamesEndpoints.Map(api);
             HomeEndpoints.Map(api);
+            app.MapGet("/images/{**path}", () => Microsoft.AspNetCore.Http.Results.Bytes(HomeEndpoints.BlankPng, "image/png"));
             GamesEndpoints.Map(api);
             UsersEndpoints.Map(api);
             GameHub.Map(app, state);

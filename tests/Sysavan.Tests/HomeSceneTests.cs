@@ -17,7 +17,8 @@ namespace Sysavan.Tests
         {
             using var p = new Player();
             p.NewGame();
-            Assert.True(p.Until(() => HomePageUI.current && HomePageUI.current.homeUI.gameMenuUI.isOpen));
+            Assert.True(p.Until(() => HomePageUI.current && HomePageUI.current.homeUI.gameMenuUI.isOpen
+                && HomePageUI.current.bottomNavigation.canvasGroup.blocksRaycasts));
 
             var home = HomePageUI.current;
             Assert.Same(home.homeUI, home.GetActiveRootPage());

@@ -32,6 +32,9 @@ namespace Sysavan.Tests
             Console.SetOut(TextWriter.Synchronized(console));
         }
 
+        // A second device on the first one's server (its own data folder); the first player's server serves both.
+        public Player(Player first) : this(false) => port = first.port;
+
         public void StartServer(GameServer.State state = null) => server = GameServer.Server.Start(port, null, state);
 
         public void Boot() => Host.Boot(data, port);

@@ -58,7 +58,12 @@ namespace UnityEngine
         string _state = "";
         public void Play(string stateName) => Play(stateName, -1, 0);
         public void Play(string stateName, int layer, float normalizedTime) => _state = stateName;
-        public void SetBool(string name, bool value) => _bools[name] = value;
+        public void SetBool(string name, bool value)
+        {
+            var was = _bools.TryGetValue(name, out var old) && old;
+            _bools[name] = value;
+            if (was != value) Transition(name, value);
+        }
     }
 
     public sealed partial class AudioClip : Object

@@ -46,7 +46,14 @@ namespace UnityEngine
         public static void Quit() => EngineHost.RequestQuit();
         public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL: " + url);
 
-        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type) =>
-            logMessageReceived?.Invoke(condition, stackTrace, type);
+        // As in Unity, a message logged from inside a handler (e.g. its exception) does not call the handlers again.
+        static bool _inLogCallback;
+        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
+        {
+            if (_inLogCallback) return;
+            _inLogCallback = true;
+            try { logMessageReceived?.Invoke(condition, stackTrace, type); }
+            finally { _inLogCallback = false; }
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine): Input (keys pressed by the console for one frame; no mouse), KeyCode, TouchScreenKeyboard, GUILayout.
+// Stand-in for UnityEngine (Unity engine): Input (keys pressed by the console for one frame; the finger's release is the key Mouse0), KeyCode, TouchScreenKeyboard, GUILayout.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, Mouse0 = 323,
     }
 
     public sealed partial class Input
@@ -41,7 +41,7 @@ namespace UnityEngine
         public static Vector3 mousePosition => Vector3.zero;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButtonUp(int button) => button == 0 && Pressed(KeyCode.Mouse0);
     }
 
     public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
@@ -55,7 +55,19 @@ namespace UnityEngine
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default,
             bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "", int characterLimit = 0) =>
-            new TouchScreenKeyboard { text = text ?? "" };
+            _open = new TouchScreenKeyboard { text = text ?? "" };
+
+        static TouchScreenKeyboard _open;
+
+        public static bool visible => _open != null && _open.status == Status.Visible;
+
+        // Stand-in only: the player types TEXT on the open keyboard and presses Done (the typed command `type TouchScreenKeyboard TEXT`).
+        public static bool Submit(string text)
+        {
+            if (!visible) return false;
+            (_open.text, _open.status, _open) = (text, Status.Done, null);
+            return true;
+        }
     }
 
     public sealed partial class GUILayoutOption { }

@@ -86,11 +86,13 @@ namespace UnityEngine
                 case TMP_InputField f: return $" input=\"{f.text}\"" + (f.interactable ? "" : " (not interactable)");
                 case TMP_Dropdown d: return $" value={d.value}" + (d.value >= 0 && d.value < d.options.Count ? $" \"{d.options[d.value].text}\"" : "");
                 case Button b: return b.IsInteractable() ? " (interactable)" : " (not interactable)";
+                case Image i: return (i.sprite && i.sprite.name != "m_Sprite" ? $" sprite=\"{i.sprite.name}\"" : "") + (i.color != Color.white ? $" color={i.color}" : "");
                 default: return "";
             }
         }
 
-        // PATH: object names from a scene root joined by '/'; among same-named objects an active one is preferred.
+        // PATH: object names from a scene root joined by '/'; among same-named objects an active one is preferred,
+        // NAME[i] is the i-th (from 0) of the same-named ones.
         static GameObject Resolve(string path)
         {
             var names = path.Split('/');
@@ -99,6 +101,9 @@ namespace UnityEngine
             foreach (var name in names)
             {
                 var matches = candidates.Where(g => g && g.name == name.Trim()).ToList();
+                var nth = System.Text.RegularExpressions.Regex.Match(name.Trim(), @"^(.+)\[(\d+)\]$");
+                if (matches.Count == 0 && nth.Success)
+                    matches = candidates.Where(g => g && g.name == nth.Groups[1].Value).Skip(int.Parse(nth.Groups[2].Value)).Take(1).ToList();
                 found = matches.FirstOrDefault(g => g.activeInHierarchy) ?? matches.FirstOrDefault();
                 if (found == null) return null;
                 candidates = found.transform.Cast<Transform>().Select(t => t.gameObject);
@@ -160,6 +165,11 @@ namespace UnityEngine
 
         static void Type(string text, TextWriter output)
         {
+            if (text == "TouchScreenKeyboard" || text.StartsWith("TouchScreenKeyboard "))
+            {
+                if (!TouchScreenKeyboard.Submit(text.Substring(19).Trim())) output.WriteLine("error: no on-screen keyboard is open");
+                return;
+            }
             var go = Split(text, false, out var value, output);
             if (go == null) return;
             var field = go.GetComponent<TMP_InputField>();

@@ -1,5 +1,7 @@
 using System.Linq;
 using Sysavan.Domain.Enums;
+using Sysavan.MiniGames.CardGames;
+using Sysavan.MiniGames.CardGames.MemoryWheel;
 using Sysavan.MiniGames.Multichoices;
 using Sysavan.Presentation.HomePage.Home.Questions;
 using UnityEngine;
@@ -16,11 +18,16 @@ namespace Sysavan.MiniGames
         public Symmetry.Symmetry Symmetry;
         public WordsTable.WordsTable WordsTable;
         public MakingWord.MakingWord MakingWord;
+        public MemoryMatrix MemoryMatrix;
+        public MemoryMatch MemoryMatch;
+        public MemoryWheel MemoryWheel;
+        public Dissimilar Dissimilar;
+        public Maximum Maximum;
 
         public void SetQuestion(Category category, QuestionViewMode viewMode)
         {
             var controller = GetController(category);
-            foreach (var item in new Controller[] { Multichoice, ThreeAddends, Symmetry, WordsTable, MakingWord }.Where(x => x != controller))
+            foreach (var item in new Controller[] { Multichoice, ThreeAddends, Symmetry, WordsTable, MakingWord, MemoryMatrix, MemoryMatch, MemoryWheel, Dissimilar, Maximum }.Where(x => x != controller))
                 item.gameObject.SetActive(false);
 
             controller.QuestionUI = QuestionUI;
@@ -42,6 +49,16 @@ namespace Sysavan.MiniGames
                     return WordsTable;
                 case Category.MakeWord:
                     return MakingWord;
+                case Category.MemoryMatrix:
+                    return MemoryMatrix;
+                case Category.MemoryMatch:
+                    return MemoryMatch;
+                case Category.MemoryWheel:
+                    return MemoryWheel;
+                case Category.Dissimilar:
+                    return Dissimilar;
+                case Category.Maximum:
+                    return Maximum;
                 default:
                     return Multichoice;
             }

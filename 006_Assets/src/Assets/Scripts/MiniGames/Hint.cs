@@ -1,7 +1,11 @@
 using System;
+using Sysavan.Core.Dialogs;
+using Sysavan.Presentation.ServiceRunners;
+using Sysavan.Services;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Zenject;
 
 namespace Sysavan.MiniGames
 {
@@ -36,6 +40,18 @@ namespace Sysavan.MiniGames
             }
         }
 
+        private IGameHelperService _gameHelperService;
+        private IGameService _gameService;
+        private ServiceRunner _serviceRunner;
+
+        [Inject]
+        public void InjectServices(ServiceRunner serviceRunner, IGameHelperService gameHelperService, IGameService gameService)
+        {
+            _serviceRunner = serviceRunner;
+            _gameHelperService = gameHelperService;
+            _gameService = gameService;
+        }
+
         private void Awake()
         {
             Button.onClick.AddListener(Use);
@@ -45,6 +61,13 @@ namespace Sysavan.MiniGames
         {
             if (!IsActive || _usedCount >= MaximumHintCount) return;
 
+            if (!_gameHelperService.ConsumeHintHelp())
+            {
+                _serviceRunner.Prompt("سکه کافی نداری", RetryMode.NoRetry, MessageType.Info);
+                return;
+            }
+
+            _serviceRunner.Run(_gameService.UseHint(response => { }), false, AsyncTaskPriority.Low).onFinish = () => true;
             _usedCount++;
             Refresh();
             onHelp?.Invoke();

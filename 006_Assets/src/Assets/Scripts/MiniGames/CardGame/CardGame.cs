@@ -1,12 +1,92 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Sysavan.Presentation.Audios;
+using UnityEngine;
+using UnityEngine.UI;
+using static Sysavan.MiniGames.CardGames.MemoryWheel.MemoryWheelButtonState;
 
 namespace Sysavan.MiniGames.CardGames
 {
     public abstract class CardGame : Controller
     {
+        public Card CardObject;
+        public Transform CardsParent;
+        public GridLayoutGroup Grid;
+        public GameObject Page;
+
+        protected readonly List<Card> Cards = new List<Card>();
+
         protected override void Start()
         {
             base.Start();
+        }
+
+        public abstract void Select(Card card);
+
+        protected void CreateCards(int count, int x, int y, float width, float height)
+        {
+            Grid.constraintCount = x;
+            var sizes = new CardSize().GetSize(width, height, x, y, Grid.spacing.x, Grid.spacing.y, Page);
+            Grid.cellSize = new Vector2(sizes[CardSize.keyWidth], sizes[CardSize.keyHeight]);
+            for (var i = 0; i < count; i++)
+                CreateCard(i);
+        }
+
+        protected Card CreateCard(int index)
+        {
+            var card = Instantiate(CardObject, CardsParent);
+            card.name = "Card" + index;
+            card.CardGame = this;
+            card.Index = index;
+            Cards.Add(card);
+            return card;
+        }
+
+        protected void ClearCards()
+        {
+            Cards.ForEach(card => Destroy(card.gameObject));
+            Cards.Clear();
+        }
+
+        // The cards are shown to be memorised, then turned over; the timer starts then.
+        protected IEnumerator Memorize(float timeToShow)
+        {
+            Cards.ForEach(card => { card.IsOpen = true; card.State = Deactive; });
+            yield return new WaitForSeconds(timeToShow);
+            Cards.ForEach(card => { card.IsOpen = false; card.State = Active; });
+            Begin(QuestionUI.question.time);
+        }
+
+        protected void Begin(float time)
+        {
+            Timer.Beginning(time);
+            Hint.IsActive = true;
+        }
+
+        // One pick among open cards (Dissimilar, Maximum); no pick when the time is over.
+        protected void Choose(Card card, int answer)
+        {
+            var right = card != null && card.Id == answer;
+            Cards.ForEach(x => x.State = x.Id == answer ? right ? Correct : Missing : x == card ? Wrong : Deactive);
+            AudioPlayer.instance.Play(right ? "AudioTrue" : "AudioFalse");
+            if (right)
+                WinMessage();
+            Finish(right, card == null ? string.Empty : JsonService.Serialize(new AnswerModel { Index = card.Index }), right ? 1f : 1.5f);
+        }
+
+        protected void RemoveWrongCards(int answer)
+        {
+            AudioPlayer.instance.Play("AudioClick");
+            var wrongCards = Cards.Where(x => x.Id != answer && x.State == Active).ToList();
+            foreach (var card in ShuffleClass.Shuffle(wrongCards).Take(wrongCards.Count / 2))
+                card.State = Deactive;
+        }
+
+        protected override void ResetValues()
+        {
+            StopAllCoroutines();
+            ClearCards();
         }
 
         public class AnswerModel : QuestionAnswerModel

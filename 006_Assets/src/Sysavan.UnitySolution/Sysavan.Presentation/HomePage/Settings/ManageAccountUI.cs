@@ -152,6 +152,7 @@ namespace Sysavan.Presentation.HomePage.Settings
                 {
                     gameObject.SetActive(false);
                     registerEmailUI.Open(this);
+                    registerEmailUI.onRegister = UpdateUI;
                 }
             }
             else

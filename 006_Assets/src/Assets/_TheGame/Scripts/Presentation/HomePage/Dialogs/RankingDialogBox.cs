@@ -63,9 +63,7 @@ namespace Sysavan.Presentation.HomePage.Dialogs
 
         private void InitializeGroupRankingList()
         {
-            GroupScrollController.onClick = item =>
-            {
-            };
+            GroupScrollController.onClick = OpenGroupRankModel;
         }
 
         private void InitializeUserRankingList()

@@ -53,6 +53,8 @@ namespace Sysavan.Presentation.HomePage.Groups.Ranking
             groupItemView.groupInfoView.badgeView.groupBadgeDescriptor = _groupBadgeDescriptor;
             groupItemView.Set(model.Id, model.Title, model.MemberCount, model.TotalScore, model.Badge, model.IsMyGroup);
 
+            groupItemView.button.onClick.RemoveAllListeners();
+            groupItemView.button.onClick.AddListener(() => onClick?.Invoke(this));
             Index.text = model.Rank.ToString(); 
             wins = model.Wins;
 

@@ -55,7 +55,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews {
         }
 
         protected GroupDetailsMemberServiceOutput GetUser(long id) {
-            return groupService.currentGroup.GetMember(id);
+            return groupService.currentGroup?.GetMember(id);
         }
 
         [Inject]

@@ -37,6 +37,7 @@ public class GroupMemeberItemView : EnhancedScrollerCellView
         get => currentUserTag.activeSelf;
         set
         {
+            currentUserTag.SetActive(value);
             button.targetGraphic.color = value ? currentUserTagColor : defaultBackgroundColor;
         }
     }
