@@ -23,9 +23,12 @@ namespace Example
 
         static void MiniGames(CategoriesController controller, ViewController view)
         {
-            Prefab<Sysavan.Presentation.HomePage.Dialogs.QuestionReportDialogBox>("Dialogs/QuestionReportDialogBox");
-            var pictures = new GameObject("CardPicture").AddComponent<CardPicture>();
-            pictures.Pictures = Enumerable.Range(1, 12).Select(id => new CardPicture.Picture { Id = id, Sprite = new Sprite { name = "picture" + id } }).ToList();
+            if (!Object.FindObjectOfType<CardPicture>())
+            {
+                Prefab<Sysavan.Presentation.HomePage.Dialogs.QuestionReportDialogBox>("Dialogs/QuestionReportDialogBox");
+                var pictures = new GameObject("CardPicture").AddComponent<CardPicture>();
+                pictures.Pictures = Enumerable.Range(1, 12).Select(id => new CardPicture.Picture { Id = id, Sprite = new Sprite { name = "picture" + id } }).ToList();
+            }
 
             var addends = controller.ThreeAddends = Add<ThreeAddends>(controller, "ThreeAddends");
             addends.Units = Enumerable.Range(0, 9).Select(i =>

@@ -58,12 +58,21 @@ namespace Example
 {
     public static partial class Host
     {
-        static readonly string[] Tutorials =
+        // The guided first games' steps and their text boxes' words.
+        static readonly (string id, string text)[] Tutorials =
         {
-            "GameMenuUI_NewGame_Tutorial", "SelectGameTypeUI_RankedMatch_Tutorial", "GameStatusUI_Play_Tutorial",
-            "SelectGameCategoryUI_Tutorials", "GameStatusUI_ViewAnswers_Tutorial", "GameStatusUI_BackToGameMenuUI_Tutorial",
-            "GameMenuUI_SecondNewGame_Tutorial", "GameMenuUI_Avatar_Tutorial", "GameMenuUI_NavigateToShop_Tutorial",
-            "ShopUI_Purchase_Tutorial", "ShopUI_NavigateToGameMenuUI_Tutorial", "GameMenuUI_FAQ_Tutorial"
+            ("GameMenuUI_NewGame_Tutorial", "برای اولین بازیت روی «بازی جدید» بزن."),
+            ("SelectGameTypeUI_RankedMatch_Tutorial", "با یک انرژی بازی رتبه‌ای شروع کن تا برات حریف پیدا کنیم."),
+            ("GameStatusUI_Play_Tutorial", "نوبت توئه! روی «بازی کن» بزن."),
+            ("SelectGameCategoryUI_Tutorials", "یکی از موضوع‌ها رو انتخاب کن و به سه سوالش جواب بده."),
+            ("GameStatusUI_ViewAnswers_Tutorial", "روی هر دایره بزن تا سوال و جوابت رو ببینی."),
+            ("GameStatusUI_BackToGameMenuUI_Tutorial", "حالا تا حریفت بازی کنه به صفحه اصلی برگرد."),
+            ("GameMenuUI_SecondNewGame_Tutorial", "منتظر حریف نمون، یک بازی دیگه شروع کن."),
+            ("GameMenuUI_Avatar_Tutorial", "روی چهره‌ات بزن و شکلش رو عوض کن."),
+            ("GameMenuUI_NavigateToShop_Tutorial", "توی فروشگاه یک هدیه منتظرته."),
+            ("ShopUI_Purchase_Tutorial", "این سکه‌ها هدیه ماست، بگیرشون!"),
+            ("ShopUI_NavigateToGameMenuUI_Tutorial", "حالا به خانه برگرد."),
+            ("GameMenuUI_FAQ_Tutorial", "اگه سوالی داشتی، جوابش توی تنظیمات، بخش سوالات متداوله.")
         };
 
         static void HomeScene()
@@ -135,7 +144,8 @@ namespace Example
             var group = home.groupContainerUI.groupUI = Add<GroupUI>(home.groupContainerUI, "groupUI");
             (group.groupGameUI = Add<Sysavan.Presentation.HomePage.Groups.Games.GroupGameUI>(home.groupContainerUI, "groupGameUI")).gameObject.SetActive(false);
             var groupGameStatus = group.groupGameUI.groupGameStatusUI = Add<Sysavan.Presentation.HomePage.Groups.Games.Status.GroupGameStatusUI>(group.groupGameUI, "groupGameStatusUI");
-            groupGameStatus.questionUI = Questions(groupGameStatus);
+            groupGameStatus.questionUI = Questions(group.groupGameUI); // beside the status page, which hides itself while a turn is reviewed
+            (groupGameStatus.getReadyUI = Add<GetReadyUI>(groupGameStatus, "getReadyUI")).categoryCard = Add<Sysavan.Presentation.HomePage.Home.SelectGameCategory.CategoryCard>(groupGameStatus.getReadyUI, "categoryCard");
             Tabs(group, out group.pageNavigation, out group.tabContainer,
                 group.searchGroupUI = Add<SearchGroupUI>(group, "searchGroupUI"), Add<GroupChatUI>(group, "groupChatUI").gameObject.AddComponent<Canvas>());
             browseSearch.groupProfileUI = group.searchGroupUI.groupProfileUI = group.groupProfileUI = groupProfile;
@@ -165,6 +175,7 @@ namespace Example
             EngineHost.Deserialize(avatarCell.gameObject);
             (menu.gameStatusUI = Add<GameStatusUI>(menu, "gameStatusUI")).gameObject.AddComponent<CanvasGroup>();
             menu.gameStatusUI.questionUI = Questions(menu.gameStatusUI);
+            (menu.gameStatusUI.getReadyUI = Add<GetReadyUI>(menu.gameStatusUI, "getReadyUI")).categoryCard = Add<Sysavan.Presentation.HomePage.Home.SelectGameCategory.CategoryCard>(menu.gameStatusUI.getReadyUI, "categoryCard");
             Reward(menu.gameStatusUI);
             var chatMenu = (menu.gameStatusUI.chatUI = Add<GameChatUI>(menu.gameStatusUI, "chatUI")).popupMenu = Add<PopupMenu>(menu.gameStatusUI.chatUI, "popupMenu");
             chatMenu.menuItems = new[] { ("block", "مسدود کردن"), ("report", "گزارش کردن"), ("clear", "پاک کردن گفتگو") }.Select(item =>
@@ -184,6 +195,11 @@ namespace Example
             EngineHost.Deserialize(group.groupGameUI.groupGameSearchUsersUIPrefab.gameObject);
             (group.groupGameUI.groupGameSelectUsersUIPrefab.itemViewPrefab.currentUserTag = Child(group.groupGameUI.groupGameSelectUsersUIPrefab.itemViewPrefab.gameObject, "currentUserTag")).SetActive(false);
             (group.groupGameUI.groupGameSearchUsersUIPrefab.itemViewPrefab.currentUserTag = Child(group.groupGameUI.groupGameSearchUsersUIPrefab.itemViewPrefab.gameObject, "currentUserTag")).SetActive(false);
+            EngineHost.Deserialize(groupGameStatus.itemViewPrefab.gameObject);
+            EngineHost.Deserialize(groupGameStatus.itemViewPrefab.itemViewPrefab.gameObject);
+            var groupGameUser = groupGameStatus.itemViewPrefab.itemViewPrefab.groupGameUserInfoViewPrefab;
+            EngineHost.Deserialize(groupGameUser.gameObject);
+            groupGameUser.starImages = Enumerable.Range(0, 3).Select(i => Add<Image>(groupGameUser.starsContainer, "star" + i)).ToArray();
             foreach (var avatarScroller in avatarShop.GetComponentsInChildren<AvatarShopScrollController>(true)) avatarScroller.cellViewPrefab = avatarCell;
             Localize(home.gameObject);
             var shop = (ShopUI) rootPages[0];
@@ -216,10 +232,24 @@ namespace Example
             var secondRankedMatch = Tutorial<SecondRankedMatchTutorial>(tutorialManager, "SelectGameTypeUI_SecondRankedMatch_Tutorial");
             secondRankedMatch.energiesHeaderButton = home.header.energyButton;
             secondRankedMatch.rankedMatchButton = menu.selectGameTypeUI.energyRankedMatchButton;
-            tutorialManager.tutorials = Tutorials.Select(id => (Tutorial) Tutorial<SimpleTutorial>(tutorialManager, id))
-                .Append(general).Append(secondRankedMatch).ToArray();
-            ((SimpleTutorial) tutorialManager.tutorials[0]).targetButtons = new[] { menu.newGameButton };
-            ((SimpleTutorial) tutorialManager.tutorials[1]).targetButtons = new[] { menu.selectGameTypeUI.energyRankedMatchButton.button };
+            secondRankedMatch.rankedMatchButtonIconAnimation = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.3f, 1.2f), new Keyframe(0.6f, 1));
+            general.coinsHeaderTextbox = Textbox(general, "coinsHeaderTextbox", "سکه‌هات اینجاست. با سکه بازی می‌کنی و کمک می‌گیری.");
+            general.changeDisplayNameTextbox = Textbox(general, "changeDisplayNameTextbox", "اسمت رو عوض کن تا دوستات پیدات کنن.");
+            secondRankedMatch.energiesHeaderTextbox = Textbox(secondRankedMatch, "energiesHeaderTextbox", "انرژی‌هات اینجاست. هر بازی رتبه‌ای یک انرژی می‌خواد و انرژی کم‌کم پر می‌شه.");
+            secondRankedMatch.rankedMatchTextbox = Textbox(secondRankedMatch, "rankedMatchTextbox", "حالا با انرژی یک بازی رتبه‌ای دیگه شروع کن.");
+            var steps = Tutorials.Select(t => Tutorial<SimpleTutorial>(tutorialManager, t.id, t.text)).ToArray();
+            tutorialManager.tutorials = steps.Append<Tutorial>(general).Append(secondRankedMatch).ToArray();
+            Button Tab(BottomNavigation.Button tab) => bottomNavigation.buttons[(int) tab].GetComponent<Button>();
+            var targets = new[] { menu.newGameButton, menu.selectGameTypeUI.energyRankedMatchButton.button, menu.gameStatusUI.roundListUI.statusButton.playButtonView.button,
+                steps[3].dim.button, null, home.header.backButton, menu.newGameButton, menu.userInfoView.avatarViewButton, Tab(BottomNavigation.Button.Shop), null,
+                Tab(BottomNavigation.Button.Home), steps[11].dim.button };
+            for (var i = 0; i < steps.Length; i++)
+                if (targets[i])
+                {
+                    steps[i].targetButtons = new[] { targets[i] };
+                    steps[i].pointerTarget = steps[i].textboxTarget = targets[i].GetComponent<RectTransform>();
+                    if (targets[i] != steps[i].dim.button) steps[i].transparentTargets = new[] { targets[i].gameObject };
+                }
         }
 
         // Settings: the account pages side by side (each hides the others), the dropdown's options, report categories,
@@ -390,8 +420,11 @@ namespace Example
         static Sysavan.Presentation.HomePage.Home.Questions.QuestionUI Questions(Component parent)
         {
             var questionUI = Add<Sysavan.Presentation.HomePage.Home.Questions.QuestionUI>(parent, "questionUI");
+            (questionUI.Tutorial = Add<Sysavan.MiniGames.Tutorial.Tutorial>(questionUI, "Tutorial")).QuestionUI = questionUI;
             var controller = questionUI.SelectCategory = Add<Sysavan.MiniGames.CategoriesController>(questionUI, "SelectCategory");
             controller.QuestionUI = questionUI;
+            controller.Timer = Add<Sysavan.MiniGames.Timer>(controller, "Timer");
+            controller.Hint = Add<Sysavan.MiniGames.Hint>(controller, "Hint");
             var game = controller.Multichoice = Add<Sysavan.MiniGames.Multichoices.Multichoice>(controller, "Multichoice");
             game.Question = Add<Sysavan.MiniGames.Multichoices.QuestionMultichoice>(game, "Question");
             game.Question.Text = Add<RTLTMPro.RTLTextMeshPro>(game.Question, "Text");
@@ -406,6 +439,8 @@ namespace Example
             }).ToList();
             var view = questionUI.ViewController = Add<Sysavan.MiniGames.View.ViewController>(questionUI, "ViewController");
             view.QuestionUI = questionUI;
+            (view.NextButton = Add<Button>(view, "NextButton")).onClick.AddListener(view.NextQuestion);
+            (view.PreviousButton = Add<Button>(view, "PreviousButton")).onClick.AddListener(view.PreviousQuestion);
             Add<Sysavan.MiniGames.View.TimerView>(view, "TimerView");
             var card = Template<Sysavan.MiniGames.View.MultichoiceView>();
             card.Question = Add<RTLTMPro.RTLTextMeshPro>(card, "Question");
@@ -468,13 +503,23 @@ namespace Example
             tabContainer.defaultSelection = tabContainer.buttons[0];
         }
 
-        static T Tutorial<T>(TutorialManager manager, string id) where T : Tutorial
+        // A tutorial step: its dimmed screen (a tap on it is its button) and, for a simple step, its text box.
+        static T Tutorial<T>(TutorialManager manager, string id, string text = null) where T : Tutorial
         {
             var tutorial = Add<T>(manager, id);
             tutorial.id = id;
             tutorial.gameObject.SetActive(false);
-            if (tutorial is StandardTutorial standard) standard.dim = new TutorialDim { enabled = true, alpha = 0.6f };
+            if (tutorial is StandardTutorial standard) standard.dim = new TutorialDim { enabled = true, alpha = 0.6f, duration = 0.25f, button = Add<Button>(tutorial, "button") };
+            if (tutorial is SimpleTutorial simple) simple.textbox = Textbox(tutorial, "textbox", text);
             return tutorial;
+        }
+
+        static TutorialTextbox Textbox(Component tutorial, string name, string text)
+        {
+            var textbox = Add<TutorialTextbox>(tutorial, name);
+            Add<TextMeshProUGUI>(textbox, "text").text = text;
+            textbox.gameObject.SetActive(false);
+            return textbox;
         }
 
         // A widget field (counter, tab bar, user card…) that deserialisation pointed at another screen's widget gets its own.

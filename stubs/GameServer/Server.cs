@@ -25,6 +25,7 @@ namespace GameServer
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
             builder.Services.AddSignalR();
+            builder.Services.Configure<HostOptions>(o => o.ShutdownTimeout = TimeSpan.FromSeconds(1)); // open hub connections don't hold a stop for 30 s
             builder.Services.AddSingleton(state);
             var app = builder.Build();
             var api = new Api(app, state);

@@ -107,6 +107,8 @@ namespace GameServer
         {
             var q = c.Body<UsersSearchApiInput>() ?? new UsersSearchApiInput();
             var name = q.displayName?.Trim();
+            if (string.IsNullOrEmpty(name) && q.userId == null && q.minLevel == null && q.maxLevel == null && q.minScore == null && q.maxScore == null)
+                return Api.Fail(ApiResultCode.GeneralError, "نام یا یکی از موارد جستجو را وارد کن");
             return Api.Ok(c.state.accounts.Values.Select(a => a.details)
                 .Where(a => (q.userId == null || a.id == q.userId)
                             && (string.IsNullOrEmpty(name) || a.displayName != null && a.displayName.Contains(name, StringComparison.OrdinalIgnoreCase))

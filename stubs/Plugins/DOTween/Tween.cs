@@ -103,6 +103,9 @@ namespace DG.Tweening
         static readonly List<Tween> _tweens = new List<Tween>();
         static DOTweenComponent _component;
 
+        // The tweens end with the player (a new one starts without them).
+        static DOTween() => EngineHost.onReset += () => _tweens.Clear();
+
         public static Sequence Sequence() => new Sequence();
 
         internal static void Add(Tween tween)
