@@ -126,4 +126,45 @@ namespace Sysavan.MiniGames.CardGames
             #endregion
         }
     }
+
+    // One pick among the question's pictures, all open in their places (Dissimilar, Maximum).
+    public abstract class PickCardGame : CardGame
+    {
+        protected abstract (int[] placesPictures, int x, int y, int answer) Pick { get; }
+
+        public override void StartGame()
+        {
+            base.StartGame();
+            CreateCards(Pick.placesPictures.Length, Pick.x, Pick.y, 201, 230);
+            for (var i = 0; i < Cards.Count; i++)
+            {
+                Cards[i].Id = Pick.placesPictures[i];
+                Cards[i].IsOpen = true;
+                Cards[i].State = Active;
+            }
+            Begin(QuestionUI.question.time);
+        }
+
+        public override void Select(Card card)
+        {
+            if (IsGameRun && card.State == Active)
+                Choose(card, Pick.answer);
+        }
+
+        protected override void TimeIsOver()
+        {
+            base.TimeIsOver();
+            Choose(null, Pick.answer);
+        }
+
+        protected override void Help()
+        {
+            RemoveWrongCards(Pick.answer);
+        }
+
+        protected override void SetMaximumHintCount()
+        {
+            Hint.MaximumHintCount = 1;
+        }
+    }
 }
