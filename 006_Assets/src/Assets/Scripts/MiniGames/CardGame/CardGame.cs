@@ -69,10 +69,16 @@ namespace Sysavan.MiniGames.CardGames
         {
             var right = card != null && card.Id == answer;
             Cards.ForEach(x => x.State = x.Id == answer ? right ? Correct : Missing : x == card ? Wrong : Deactive);
-            AudioPlayer.instance.Play(right ? "AudioTrue" : "AudioFalse");
-            if (right)
+            End(right, card == null ? string.Empty : JsonService.Serialize(new AnswerModel { Index = card.Index }));
+        }
+
+        // The game's end: its sound, the win message and the answer handed back.
+        protected void End(bool won, string answer)
+        {
+            if (won)
                 WinMessage();
-            Finish(right, card == null ? string.Empty : JsonService.Serialize(new AnswerModel { Index = card.Index }), right ? 1f : 1.5f);
+            AudioPlayer.instance.Play(won ? "AudioTrue" : "AudioFalse");
+            Finish(won, answer, won ? 1f : 1.5f);
         }
 
         protected void RemoveWrongCards(int answer)

@@ -38,7 +38,7 @@ namespace Sysavan.MiniGames.CardGames
             if (_openedCards[0].Id != _openedCards[1].Id)
             {
                 _openedCards.ForEach(x => x.State = Wrong);
-                Lose();
+                End(false, SerializedAnswer());
                 return;
             }
 
@@ -46,7 +46,7 @@ namespace Sysavan.MiniGames.CardGames
             _openedCards.Clear();
             _ids.Add(card.Id);
             if (_ids.Count == Cards.Count / 2)
-                Win();
+                End(true, SerializedAnswer());
             else
                 AudioPlayer.instance.Play("AudioTrue");
         }
@@ -54,7 +54,7 @@ namespace Sysavan.MiniGames.CardGames
         protected override void TimeIsOver()
         {
             base.TimeIsOver();
-            Lose();
+            End(false, SerializedAnswer());
         }
 
         protected override void Help()
@@ -74,19 +74,6 @@ namespace Sysavan.MiniGames.CardGames
         protected override void SetMaximumHintCount()
         {
             Hint.MaximumHintCount = 2;
-        }
-
-        private void Win()
-        {
-            WinMessage();
-            AudioPlayer.instance.Play("AudioTrue");
-            Finish(true, SerializedAnswer(), 1f);
-        }
-
-        private void Lose()
-        {
-            AudioPlayer.instance.Play("AudioFalse");
-            Finish(false, SerializedAnswer(), 1.5f);
         }
 
         private string SerializedAnswer() => JsonService.Serialize(new AnswersIdModel

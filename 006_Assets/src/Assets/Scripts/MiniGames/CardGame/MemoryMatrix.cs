@@ -35,7 +35,7 @@ namespace Sysavan.MiniGames.CardGames
 
             card.State = Correct;
             if (_indexes.Count == Model.places.Length)
-                Win();
+                End(true, SerializedAnswer());
             else
                 AudioPlayer.instance.Play("AudioClick");
         }
@@ -62,19 +62,11 @@ namespace Sysavan.MiniGames.CardGames
             Hint.MaximumHintCount = 2;
         }
 
-        private void Win()
-        {
-            WinMessage();
-            AudioPlayer.instance.Play("AudioTrue");
-            Finish(true, SerializedAnswer(), 1f);
-        }
-
         private void Lose()
         {
             foreach (var card in Cards.Where(x => x.State == Active && Model.places.Contains(x.Index)))
                 card.State = Missing;
-            AudioPlayer.instance.Play("AudioFalse");
-            Finish(false, SerializedAnswer(), 1.5f);
+            End(false, SerializedAnswer());
         }
 
         private string SerializedAnswer() => JsonService.Serialize(new AnswersIndexModel { Indexes = _indexes.ToList() });

@@ -36,7 +36,7 @@ namespace Sysavan.MiniGames.CardGames.MemoryWheel
 
             card.State = Correct;
             if (Answers.All(_ids.Contains))
-                Win();
+                End(true, SerializedAnswer());
             else
                 AudioPlayer.instance.Play("AudioClick");
         }
@@ -85,19 +85,11 @@ namespace Sysavan.MiniGames.CardGames.MemoryWheel
             }
         }
 
-        private void Win()
-        {
-            WinMessage();
-            AudioPlayer.instance.Play("AudioTrue");
-            Finish(true, SerializedAnswer(), 1f);
-        }
-
         private void Lose()
         {
             foreach (var card in Cards.Where(x => x.State == Active && Answers.Contains(x.Id)))
                 card.State = Missing;
-            AudioPlayer.instance.Play("AudioFalse");
-            Finish(false, SerializedAnswer(), 1.5f);
+            End(false, SerializedAnswer());
         }
 
         private string SerializedAnswer() => JsonService.Serialize(new AnswerIdModel { Ids = _ids.ToList() });
