@@ -151,6 +151,9 @@ namespace Sysavan.Tests
             using var p = new Player();
             p.NewGame();
             var state = p.server.state;
+            // The home sends the push token as a pending request of its own: the server goes down once it has it.
+            Assert.True(p.Until(() => p.Service<IPendingRequestService>().pendingRequest == null
+                && state.accounts.Values.Single().details.notificationToken != null));
             p.server.Dispose();
             ServiceResponse response = null;
             p.Run(p.Service<IAccountService>().ChangeDisplayName("سارا", r => response = r));
