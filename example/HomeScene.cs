@@ -49,7 +49,9 @@ using Sysavan.Presentation.HomePage.Tutorials;
 using Sysavan.Presentation.Notifications;
 using Sysavan.Stats;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
@@ -166,8 +168,11 @@ namespace Example
             avatarShop.gameObject.AddComponent<Canvas>();
             avatarShop.ButtonAvatars = ((AvatarPartType[]) Enum.GetValues(typeof(AvatarPartType)))
                 .Select(type => new AvatarShopUI.ButtonAvatar { Image = Add<Image>(avatarShop, type.ToString()), Type = type }).ToList();
+            foreach (var tab in avatarShop.ButtonAvatars)
+                tab.Image.gameObject.AddComponent<Button>().onClick.AddListener((UnityAction) Delegate.CreateDelegate(typeof(UnityAction), avatarShop, tab.Type.ToString()));
             var avatarPopup = avatarShop.AvatarPopup = Add<AvatarPopup>(avatarShop, "AvatarPopup");
             avatarPopup.Avatars = Enumerable.Range(0, 4).Select(i => Add<GroupAvatar>(avatarPopup, "groupAvatar" + i)).ToList();
+            avatarPopup.gameObject.AddComponent<Button>().onClick.AddListener(avatarPopup.DeactivePanel);
             avatarPopup.gameObject.SetActive(false);
             var avatarCell = Template<AvatarShopCellView>();
             avatarCell.rowCellViews = Enumerable.Range(0, 3).Select(i => Add<ShopAvatar>(avatarCell, "shopAvatar" + i)).ToArray();
@@ -202,6 +207,8 @@ namespace Example
             groupGameUser.starImages = Enumerable.Range(0, 3).Select(i => Add<Image>(groupGameUser.starsContainer, "star" + i)).ToArray();
             foreach (var avatarScroller in avatarShop.GetComponentsInChildren<AvatarShopScrollController>(true)) avatarScroller.cellViewPrefab = avatarCell;
             Localize(home.gameObject);
+            var historyItem = statistics.pageNavigation.pages[0].GetComponent<HistoryUI>().historyItemViewPrefab;
+            UnityEventTools.AddPersistentListener(historyItem.gameObject.AddComponent<Button>().onClick, historyItem.Select);
             var shop = (ShopUI) rootPages[0];
             EngineHost.Deserialize(shop.coinPackGroupPrefab.gameObject);
             var shopItemView = shop.coinPackGroupPrefab.itemViewPrefab;
@@ -450,6 +457,7 @@ namespace Example
             }).ToList();
             foreach (var option in card.Options) option.Text = Add<TextMeshProUGUI>(option.Image, "text");
             EngineHost.Deserialize(card.gameObject);
+            UnityEventTools.AddPersistentListener(card.ReportButton.onClick, card.OpenQuestionReportDialogBox);
             view.CategoriesDetails = Enumerable.Range(0, 17).Select(category =>
                 new Sysavan.MiniGames.View.ViewController.CategoryDetails { Category = (Category) category, GameView = card }).ToList();
             MiniGames(controller, view);

@@ -104,8 +104,8 @@ namespace Sysavan.Tests
             var messaging = p.Service<IMessagingService>();
             lock (p.server.state)
             {
-                match.chat.Add(new Message { userId = other.details.id, message = messaging.EncodeText("سلام"), createdDate = GameServer.State.Now.AddHours(-2) });
-                match.chat.Add(new Message { userId = me.details.id, message = messaging.EncodeSticker(3), createdDate = GameServer.State.Now.AddMinutes(-5) });
+                match.chat.Add(new Message { userId = other.details.id, message = messaging.EncodeText("سلام"), createdDate = GameServer.State.Now.AddMinutes(-125) });
+                match.chat.Add(new Message { userId = me.details.id, message = messaging.EncodeSticker(3), createdDate = GameServer.State.Now.AddSeconds(-330) });
             }
             OpenChat(p);
             Assert.True(p.Until(() => Views().Length == 2));

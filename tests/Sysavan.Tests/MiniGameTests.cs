@@ -131,7 +131,7 @@ namespace Sysavan.Tests
             Assert.Same(view.Options[(int) wrongKey].False, view.Options[(int) wrongKey].Image.sprite);
             Assert.Same(view.Options[(int) view.QuestionModel.answerKey].True, view.Options[(int) view.QuestionModel.answerKey].Image.sprite);
 
-            Call(view, "OpenQuestionReportDialogBox");
+            Click(view.ReportButton);
             var dialog = DialogBoxManager.current.GetComponentInChildren<QuestionReportDialogBox>();
             p.Type($"type {Path(dialog.inputField.transform)} گزینه درست اشتباه است");
             Click(dialog.sendButton);

@@ -110,7 +110,7 @@ namespace Sysavan.Tests
             Assert.True(p.Until(() => shop.isOpen));
             ShopAvatar First(string part)
             {
-                p.Type($"call {PathOf(shop)} {part}");
+                Click(p, shop.ButtonAvatars.Single(b => b.Type.ToString() == part).Image);
                 Assert.True(p.Until(() => shop.ShopAvatars.Count > 0));
                 return shop.ShopAvatars[0];
             }
@@ -120,6 +120,9 @@ namespace Sysavan.Tests
             Assert.True(shop.AvatarPopup.gameObject.activeSelf && hair.BuyButton.gameObject.activeSelf);
             Assert.Equal(new[] { 1002, 1003 }, shop.AvatarPopup.Avatars.Where(a => a.gameObject.activeSelf).Select(a => a.Details.avatarPartId));
             Assert.Equal(1002, shop.AvatarPopup.Details.avatarPartId);
+            Click(p, shop.AvatarPopup);
+            Assert.False(shop.AvatarPopup.gameObject.activeSelf || hair.BuyButton.gameObject.activeSelf);
+            Click(p, hair.PreviewButton);
             Click(p, hair.SelectButton);
             Assert.True(p.Until(() => Server(p, me => me.details.avatarPartIds.Split('-').Contains("1002"))
                 && shop.scrollControllerHair.GetComponentInChildren<ShopAvatar>()?.Text.text == "انتخاب شده"));

@@ -208,6 +208,7 @@ namespace Sysavan.Tests
             var others = Start(p, (me, o) =>
             {
                 me.scores.Add((now, 10));
+                me.details.score = 25;
                 o[0].scores.Add((now, 30));
                 o[1].scores.Add((now.Date.AddDays(-1).AddHours(12), 50));
             }, ("A", 3, 40), ("B", 3, 40));
@@ -217,6 +218,7 @@ namespace Sysavan.Tests
             p.Type("click " + PathOf(HomePageUI.current.homeUI.gameMenuUI.leagueButton));
             Assert.True(p.Until(() => Users()?.SequenceEqual(new[] { others[0].details.id, myId }) == true && league.selfLeagueItemView.gameObject.activeSelf));
             Assert.Equal(new[] { 30, 10 }, league.leagueScrollController.data.Select(r => r.leagueScore));
+            Assert.Equal(("10", "25"), (league.selfLeagueItemView.win.text, league.selfLeagueItemView.userInfoView.score));
             var timer = league.leagueTimer.timerValues;
             Assert.True(p.Until(() => timer.hours.text != "" && timer.hours.text != "0" || DateTime.Now.Hour == 23));
             Assert.InRange(int.Parse(timer.hours.text), (DateTime.Today.AddDays(1) - DateTime.Now).Hours - 1, (DateTime.Today.AddDays(1) - DateTime.Now).Hours);
@@ -270,11 +272,11 @@ namespace Sysavan.Tests
             Assert.True(p.Until(() => home.bottomNavigation.canvasGroup.blocksRaycasts));
             p.Type("click " + PathOf(home.bottomNavigation.buttons[1]));
             var history = home.GetComponentInChildren<HistoryUI>(true);
-            Assert.True(p.Until(() => history.GetComponentsInChildren<HistoryItemView>().Length == 2));
+            Assert.True(p.Until(() => history.GetComponentsInChildren<HistoryItemView>().Length == 2 && !home.pageNavigation.isInTransition));
             var items = history.GetComponentsInChildren<HistoryItemView>();
             Assert.Equal(new[] { "بردی", "باختی" }, items.Select(v => v.Result.Value.text).OrderBy(t => t != "بردی"));
             Assert.All(items, v => Assert.Equal("Rival", v.userInfoView.displayNameView.displayNameText.text));
-            p.Type($"call {PathOf(items[0])} Select");
+            Assert.DoesNotContain("error", p.Type($"click {PathOf(items[0])}"));
             Assert.True(p.Until(() => Dialog<UserDialogBox>() && Dialog<UserDialogBox>().userId == others[0].details.id));
             p.Type("click " + PathOf(Dialog<UserDialogBox>().cancelButton));
             Assert.True(p.Until(() => !Dialog<UserDialogBox>() && !home.pageNavigation.isInTransition));

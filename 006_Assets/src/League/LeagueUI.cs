@@ -99,7 +99,7 @@ public class LeagueUI : Page
                     if (response.output.user != null)
                     {
                         selfLeagueItemView.Set(response.output.user.rank, response.output.user.userId,
-                            response.output.user.displayName, response.output.user.avatarPartIds, response.output.user.level, response.output.user.leagueScore, 0, true, 0);
+                            response.output.user.displayName, response.output.user.avatarPartIds, response.output.user.level, response.output.user.score, 0, true, response.output.user.leagueScore);
                         selfLeagueItemView.gameObject.SetActive(true);
                     }
                     else
@@ -167,7 +167,7 @@ public class LeagueUI : Page
                     if (response.output.user != null)
                     {
                         selfLeagueItemView.Set(response.output.user.rank, response.output.user.userId,
-                            response.output.user.displayName, response.output.user.avatarPartIds, response.output.user.level, response.output.user.leagueScore, 0, true, 0);
+                            response.output.user.displayName, response.output.user.avatarPartIds, response.output.user.level, response.output.user.score, 0, true, response.output.user.leagueScore);
                         selfLeagueItemView.gameObject.SetActive(true);
                     }
                     else
@@ -252,7 +252,7 @@ public class LeagueUI : Page
                     if (response.output.user != null)
                     {
                         selfLeagueItemView.Set(response.output.user.rank, response.output.user.userId,
-                            response.output.user.displayName, response.output.user.avatarPartIds, response.output.user.level, response.output.user.leagueScore, 0, true, 0);
+                            response.output.user.displayName, response.output.user.avatarPartIds, response.output.user.level, response.output.user.score, 0, true, response.output.user.leagueScore);
                         selfLeagueItemView.gameObject.SetActive(true);
                     }
                     else
