@@ -172,6 +172,7 @@ namespace Example
                 tab.Image.gameObject.AddComponent<Button>().onClick.AddListener((UnityAction) Delegate.CreateDelegate(typeof(UnityAction), avatarShop, tab.Type.ToString()));
             var avatarPopup = avatarShop.AvatarPopup = Add<AvatarPopup>(avatarShop, "AvatarPopup");
             avatarPopup.Avatars = Enumerable.Range(0, 4).Select(i => Add<GroupAvatar>(avatarPopup, "groupAvatar" + i)).ToList();
+            foreach (var groupAvatar in avatarPopup.Avatars) groupAvatar.gameObject.AddComponent<Button>().onClick.AddListener(groupAvatar.Preview);
             avatarPopup.gameObject.AddComponent<Button>().onClick.AddListener(avatarPopup.DeactivePanel);
             avatarPopup.gameObject.SetActive(false);
             var avatarCell = Template<AvatarShopCellView>();

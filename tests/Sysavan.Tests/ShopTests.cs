@@ -123,8 +123,10 @@ namespace Sysavan.Tests
             Click(p, shop.AvatarPopup);
             Assert.False(shop.AvatarPopup.gameObject.activeSelf || hair.BuyButton.gameObject.activeSelf);
             Click(p, hair.PreviewButton);
+            Click(p, shop.AvatarPopup.Avatars[1]);
+            Assert.True(shop.AvatarPopup.Avatars[1].Frame.enabled && !shop.AvatarPopup.Avatars[0].Frame.enabled);
             Click(p, hair.SelectButton);
-            Assert.True(p.Until(() => Server(p, me => me.details.avatarPartIds.Split('-').Contains("1002"))
+            Assert.True(p.Until(() => Server(p, me => me.details.avatarPartIds.Split('-').Contains("1003"))
                 && shop.scrollControllerHair.GetComponentInChildren<ShopAvatar>()?.Text.text == "انتخاب شده"));
             Assert.Equal((110, 110), (p.Service<IAccountService>().data.coins, Server(p, me => me.details.coins)));
             Assert.EndsWith("-1002-1003", Server(p, me => me.details.inventoryOfAvatarPartIds));
