@@ -51,7 +51,7 @@ namespace Sysavan.Core.StoreData
                 .Select(filePath =>
                 {
                     var name = Path.GetFileNameWithoutExtension(filePath);
-                    return name.Substring(name.IndexOf('-') + 1);
+                    return name.Substring(entityName.Length + 1);
                 }).ToList();
         }
 
