@@ -42,6 +42,10 @@ namespace Sysavan.Core.Tutorials
                 HidePoitner();
                 HideTextbox();
             }
+            else
+            {
+                SetTargetButtonListeners();
+            }
         }
 
         protected override void OnDisable()
