@@ -41,7 +41,10 @@ namespace Sysavan.Core.Views.BottomNavigations.Buttons
 
         public void OnDeselect(bool skipTransition)
         {
-            motion.PlaySelectMotion(false, skipTransition);
+            if (motion)
+            {
+                motion.PlaySelectMotion(false, skipTransition);
+            }
         }
 
         public void OnSelect(bool skipTransition)
@@ -51,9 +54,11 @@ namespace Sysavan.Core.Views.BottomNavigations.Buttons
                 return;
             }
 
-            inTransition = true;
-
-            motion.PlaySelectMotion(true, skipTransition);
+            if (motion)
+            {
+                inTransition = true;
+                motion.PlaySelectMotion(true, skipTransition);
+            }
         }
 
         #endregion
