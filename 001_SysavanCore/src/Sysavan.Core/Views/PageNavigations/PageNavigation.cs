@@ -112,11 +112,11 @@ namespace Sysavan.Core.Views.PageNavigations
         {
             isInTransition = false;
 
-            var canvas = activePage.GetComponent<Canvas>();
+            var canvas = pages[previousPageIndex].GetComponent<Canvas>();
 
             if (canvas)
             {
-                pages[previousPageIndex].GetComponent<Canvas>().enabled = false;
+                canvas.enabled = false;
             }
 
             pages[previousPageIndex].SetParent(transform.parent, false);
