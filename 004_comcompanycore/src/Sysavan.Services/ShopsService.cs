@@ -244,7 +244,7 @@ namespace Sysavan.Services
                     _repository.Update(shopCache);
                 }
 
-            shop = shopCache.shop;
+            shop = shopCache?.shop;
             callback(serviceResponse);
         }
 
