@@ -109,7 +109,7 @@ public class AccountApi : IAccountApi
         string json = _jsonService.Serialize(new CreateApiInput
         {
             encryptedDeviceId = encryptedDeviceId,
-            supportTutorial = true
+            supportTutorial = supportTutorial
         });
 
         UnityWebRequest request = _httpRequest.Post(_urlService.CreateUrl("Account/Create"), json);
