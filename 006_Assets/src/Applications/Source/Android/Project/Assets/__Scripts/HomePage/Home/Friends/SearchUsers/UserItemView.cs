@@ -17,6 +17,7 @@ namespace Sysavan.Presentation.HomePage.Home.Friends.SearchUsers
         public Action<UserItemView> onClick;
         public UserInfoView userInfoView;
         private bool _injected;
+        private Color? _defaultTargetColor;
         #endregion
 
         #region PROPERTIES
@@ -28,10 +29,10 @@ namespace Sysavan.Presentation.HomePage.Home.Friends.SearchUsers
             }
             set
             {
-                if (value)
-                {
-                    button.targetGraphic.color = currentUserTagColor;
-                }
+                currentUserTag.SetActive(value);
+                if (!_defaultTargetColor.HasValue)
+                    _defaultTargetColor = button.targetGraphic.color;
+                button.targetGraphic.color = value ? currentUserTagColor : _defaultTargetColor.Value;
             }
         }
         #endregion
