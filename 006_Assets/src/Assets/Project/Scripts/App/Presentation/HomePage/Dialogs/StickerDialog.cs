@@ -46,7 +46,8 @@ namespace Sysavan.Presentation.HomePage.Dialogs
                 Close();
             };
 
-            stickerScroller.Reload(_messagingService.stickerPacks[_packListView[0]]);
+            if (_packListView != null && _messagingService.GetAvailableStickerPacks()?.Count > 0)
+                stickerScroller.Reload(_messagingService.stickerPacks[_packListView[0]]);
 
             base.Open();
 
