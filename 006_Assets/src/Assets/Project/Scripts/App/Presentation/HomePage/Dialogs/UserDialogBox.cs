@@ -342,7 +342,11 @@ namespace Sysavan.Presentation.HomePage.Dialogs
 
         void ShowUserProfile(long userId, Action<UserStatsServiceOutput> onDone)
         {
-            GetUserProfile(userId, userProfile => CreateProfileDialogBox().Open(userProfile));
+            GetUserProfile(userId, userProfile =>
+            {
+                CreateProfileDialogBox().Open(userProfile);
+                onDone?.Invoke(userProfile);
+            });
         }
     }
 }
