@@ -48,6 +48,7 @@ namespace Sysavan.Presentation.HomePage.Home.GetReady
 
             _forciblyClosed = false;
             categoryCard.Set(category);
+            questionIndicator.gameObject.SetActive(true);
             questionIndicator.Set(previousResults);
             Open(parent);
         }
