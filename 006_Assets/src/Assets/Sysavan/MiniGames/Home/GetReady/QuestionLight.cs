@@ -56,7 +56,7 @@ namespace Sysavan.Presentation.HomePage.Home.GetReady
 
         private void OnDisable()
         {
-            _tweener.Rewind(true);
+            _tweener?.Rewind(true);
         }
 
         #endregion
