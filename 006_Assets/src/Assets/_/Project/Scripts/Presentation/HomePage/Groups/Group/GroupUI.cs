@@ -87,7 +87,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group
                             return true;
                         }
 
-                        _serviceRunner.Prompt(serviceResponse).onRetry += () => { GetGroupDetails(); };
+                        _serviceRunner.Prompt(serviceResponse).onRetry += () => { UpdateGroupDetails(); };
                         return true;
                     };
         }
