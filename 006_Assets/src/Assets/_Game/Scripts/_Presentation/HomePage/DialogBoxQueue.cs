@@ -33,7 +33,7 @@ namespace Sysavan.Presentation.HomePage
         {
             while (true)
             {
-                if (_queue.Count == 0)
+                if (_queue.Count == 0 || _homePageUI == null)
                 {
                     yield return null;
                 }
