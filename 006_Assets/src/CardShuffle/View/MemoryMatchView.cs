@@ -72,12 +72,12 @@ namespace Sysavan.MiniGames.View
             {
                 if (_answerModel != null
                     && (_answerModel.Ids != null || _answerModel.WrongIdexes != null)
-                    && (_answerModel.Ids.Count != 0 || _answerModel.WrongIdexes.Count != 0)
-                    && (_answerModel.Ids.Count != 0 || _answerModel.WrongIdexes != null)
+                    && ((_answerModel.Ids?.Count ?? 0) != 0 || (_answerModel.WrongIdexes?.Count ?? 0) != 0)
+                    && ((_answerModel.Ids?.Count ?? 0) != 0 || _answerModel.WrongIdexes != null)
                     && (_answerModel.Ids != null || _answerModel.WrongIdexes.Count != 0))
                 {
                     return !_answer.rightAnswered
-                        && QuestionModel.placesPictures.Length / 2 != _answerModel.Ids.Count
+                        && QuestionModel.placesPictures.Length / 2 != (_answerModel.Ids?.Count ?? 0)
                         && RightAnswered();
                 }
                 return true;
