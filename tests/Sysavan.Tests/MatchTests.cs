@@ -265,6 +265,10 @@ namespace Sysavan.Tests
                 Home(p1);
                 Assert.True(p1.Until(() => DialogBoxManager.current.GetComponentInChildren<RequestFriendlyGameDialogBox>()));
                 Assert.Contains($"text=\"{name2}\"", p1.Type("show DialogBoxManager/RequestFriendlyGameDialogBox"));
+                // Cancelling puts the request at the end of the queue, and the next one (here the same) is asked.
+                var asked = DialogBoxManager.current.GetComponentInChildren<RequestFriendlyGameDialogBox>();
+                Tap(p1, "DialogBoxManager/RequestFriendlyGameDialogBox/cancelButton");
+                Assert.True(p1.Until(() => DialogBoxManager.current.GetComponentInChildren<RequestFriendlyGameDialogBox>() is var next && next && next != asked));
                 Tap(p1, "DialogBoxManager/RequestFriendlyGameDialogBox/" + answer);
                 Assert.True(p1.Until(() => !DialogBoxManager.current.GetComponentInChildren<RequestFriendlyGameDialogBox>()));
             }

@@ -76,6 +76,8 @@ namespace Sysavan.Presentation.HomePage.Home.GameMenu
 
         void SkipCurrentRequestAndGoToNext()
         {
+            isPrompting = false;
+
             if (requests.Count == 0)
             {
                 isPrompting = false;
