@@ -288,7 +288,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                     break;
                 case GroupGameStatusPlayState.Resume:
                     var pendingRound = item.rounds.FirstOrDefault(round =>
-                        round.teammateRound.userId == _accountService.userId && !round.teammateRound.finished);
+                        round.teammateRound?.userId == _accountService.userId && !round.teammateRound.finished);
 
                     ResumeGame(
                         roundId: pendingRound.id,
@@ -530,9 +530,10 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
             if (_startDate == null) return;
 
             if ((TimeSpan.FromHours(_gameDurationHours) - (ServerTime.now - (DateTime)_startDate)).Ticks < 0)
+            {
                 onTimeIsUp?.Invoke();
-
-            _startDate = default;
+                _startDate = default;
+            }
         }
 
         public override void OnOpen(bool initial)
