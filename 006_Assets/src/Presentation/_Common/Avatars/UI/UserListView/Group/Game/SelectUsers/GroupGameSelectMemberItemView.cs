@@ -35,13 +35,16 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.SelectUsers
         private CanvasGroup _canvasGroup;
         private bool _isVolunteer;
         private bool _selected = true;
+        private Color? _defaultTargetColor;
         public bool isCurrentUser
         {
             get => currentUserTag.activeSelf;
             set
             {
-                if (value)
-                    button.targetGraphic.color = currentUserTagColor;
+                currentUserTag.SetActive(value);
+                if (!_defaultTargetColor.HasValue)
+                    _defaultTargetColor = button.targetGraphic.color;
+                button.targetGraphic.color = value ? currentUserTagColor : _defaultTargetColor.Value;
             }
         }
 
