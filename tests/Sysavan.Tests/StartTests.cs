@@ -100,6 +100,17 @@ namespace Sysavan.Tests
             Assert.Equal("ایمیلت رو درست وارد کن", Submit("sara@example", "secret7"));
             Assert.Equal("نام کاربری یا کلمه عبور معتبر نیست", Submit("sara@example.com", "wrong-password"));
 
+            // With the server down the login offers a retry; the progress box that the retry opens closes with the answer.
+            var state = p.server.state;
+            p.server.Dispose();
+            p.Type($"click {LoginBox}loginButton");
+            Assert.True(p.Until(() => p.messageBox));
+            p.StartServer(state);
+            p.Type("click DialogBoxManager/MessageBox/yesButton");
+            Assert.True(p.Until(() => p.messageBox && p.messageBox.messageText.text == "نام کاربری یا کلمه عبور معتبر نیست"));
+            Dismiss();
+            Assert.True(p.AtLogin());
+
             p.Type($"click {LoginBox}forgotPasswordButton");
             p.Type($"click {LoginBox}recoverButton");
             Assert.True(p.Until(() => p.messageBox));

@@ -256,6 +256,12 @@ namespace Sysavan.Presentation.Account
 
       serviceRun.onFinish = () =>
       {
+        if (sharedProgressBox != null)
+        {
+          sharedProgressBox.Close();
+          sharedProgressBox = null;
+        }
+
         if (serviceResponse.isHandled)
           return true;
 
