@@ -40,6 +40,12 @@ namespace Sysavan.Core
 
         protected virtual void CloseQuery()
         {
+            while (stack.Peek() != (IPage)this)
+            {
+                var child = stack.Peek();
+                child.Close();
+                if (stack.Peek() == child) return;
+            }
             stack.Pop();
             isOpen = false;
             var below = stack.Count > 0 ? stack.Peek() as Page : null;
