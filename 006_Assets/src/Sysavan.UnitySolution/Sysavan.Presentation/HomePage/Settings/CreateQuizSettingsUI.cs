@@ -243,6 +243,7 @@ namespace Sysavan.Presentation.HomePage.Settings
                     return true;
                 }
 
+                activeViewerPageType = ViewerPageType.None;
                 activePage = PageType.Menu;
                 var messageBox = _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrCancel);
                 messageBox.onRetry = FetchQuizList;
