@@ -24,7 +24,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Browse.Search
             get { return currentGroupTag.activeSelf; }
             set
             {
-                currentGroupTag.SetActive(false);
+                currentGroupTag.SetActive(value);
                 button.targetGraphic.color = value ? currentGroupTagColor : defaultBackgroundColor;
             }
         }
