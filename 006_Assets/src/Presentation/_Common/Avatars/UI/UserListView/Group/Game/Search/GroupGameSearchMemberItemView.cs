@@ -25,13 +25,16 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Search
         public TextMeshProUGUI rankText;
         public UserInfoView userInfoView;
         private bool _isVolunteer;
+        private Color? _defaultTargetColor;
         public bool isCurrentUser
         {
             get => currentUserTag.activeSelf;
             set
             {
-                if (value)
-                    button.targetGraphic.color = currentUserTagColor;
+                currentUserTag.SetActive(value);
+                if (!_defaultTargetColor.HasValue)
+                    _defaultTargetColor = button.targetGraphic.color;
+                button.targetGraphic.color = value ? currentUserTagColor : _defaultTargetColor.Value;
             }
         }
 
