@@ -362,7 +362,7 @@ namespace Example
             }
             foreach (var search in new[] { browse.GetComponentInChildren<SearchGroupUI>(true), group.searchGroupUI })
                 (search.scrollController = Add<SearchGroupScrollController>(search, "scrollController")).cellViewPrefab = Cell<Sysavan.Presentation.HomePage.Groups.Browse.Search.GroupItemView>(150);
-            (profile.scrollController = Add<GroupProfileScrollController>(profile, "scrollController")).cellViewPrefab = Cell<GroupMemeberItemView>(150);
+            (profile.scrollController = Add<GroupProfileScrollController>(profile, "scrollController")).cellViewPrefab = Cell<GroupMemberItemView>(150);
 
             var chat = group.GetComponentInChildren<GroupChatUI>(true);
             var scroller = chat.scroller = Add<GroupChatScrollController>(chat, "scroller");

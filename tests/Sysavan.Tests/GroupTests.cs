@@ -141,7 +141,7 @@ namespace Sysavan.Tests
             Do(p, "key escape");
             Assert.True(p.Until(() => !profile.isOpen && container.browseGroupUI.isOpen));
             OpenProfile(p, "آلفا");
-            var members = profile.GetComponentsInChildren<GroupMemeberItemView>();
+            var members = profile.GetComponentsInChildren<GroupMemberItemView>();
             Assert.Equal((1, other.details.displayName, "باز"), (members.Length, members[0].userInfoView.displayNameView.text, profile.joiningStateText.text));
             Tap(p, profile.joinButton);
             Assert.True(p.Until(() => container.groupUI.isOpen && container.groupUI.groupInfoView.memberCountText.text == "2"));
@@ -346,10 +346,10 @@ namespace Sysavan.Tests
             var (me, other) = Start(p, (s, me, other) => InGroup(s, me, other));
             var member = p.server.state.groups[101].Member(other.details.id);
             Tap(p, container.groupUI.groupProfileButton);
-            Assert.True(p.Until(() => profile.isOpen && profile.GetComponentsInChildren<GroupMemeberItemView>().Length == 2));
+            Assert.True(p.Until(() => profile.isOpen && profile.GetComponentsInChildren<GroupMemberItemView>().Length == 2));
             Tap(p, profile.leaveButton);
             Says(p, "تا زمانی که کاربر دیگه‌ای در گروه باشه مدیر گروه نمی‌تونه از گروه خارج بشه");
-            GroupMemeberItemView Other() => profile.GetComponentsInChildren<GroupMemeberItemView>().Single(v => v.name == $"Id {other.details.id}");
+            GroupMemberItemView Other() => profile.GetComponentsInChildren<GroupMemberItemView>().Single(v => v.name == $"Id {other.details.id}");
             GroupMemberDialogBox Box() => DialogBoxManager.current.GetComponentInChildren<GroupMemberDialogBox>();
             foreach (var (button, role) in new (Func<GroupMemberDialogBox, Component>, GroupRole)[] { (b => b.promoteButton, GroupRole.Officer), (b => b.demoteButton, GroupRole.Member) })
             {
@@ -363,7 +363,7 @@ namespace Sysavan.Tests
             Assert.True(p.Until(() => Box() && Box().opened));
             Tap(p, Box().kickButton);
             Says(p, "مطمئنی؟", "yesButton");
-            Assert.True(p.Until(() => profile.GetComponentsInChildren<GroupMemeberItemView>().Length == 1));
+            Assert.True(p.Until(() => profile.GetComponentsInChildren<GroupMemberItemView>().Length == 1));
             Tap(p, profile.leaveButton);
             Says(p, "مطمئنی؟", "yesButton");
             Assert.True(p.Until(() => container.browseGroupUI.isOpen && !profile.isOpen));

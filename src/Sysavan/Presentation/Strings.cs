@@ -326,7 +326,7 @@ namespace Sysavan.Presentation
         #endregion
 
 
-        #region GroupMemeber
+        #region GroupMember
         public const string GroupMemberDialogBox =
             "GroupMemberDialogBox";
 

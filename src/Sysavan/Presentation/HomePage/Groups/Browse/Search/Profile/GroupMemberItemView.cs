@@ -11,7 +11,7 @@ using TMPro;
 using Sysavan.Core.Attributes;
 using Zenject;
 
-public class GroupMemeberItemView : EnhancedScrollerCellView 
+public class GroupMemberItemView : EnhancedScrollerCellView 
 {
     public Color defaultBackgroundColor = Color.white;
      
@@ -21,7 +21,7 @@ public class GroupMemeberItemView : EnhancedScrollerCellView
     public TextMeshProUGUI donateText;
     public Sprite firstRankSprite;
     public TextMeshProUGUI groupRoleText;
-    public Action<GroupMemeberItemView> onClick;
+    public Action<GroupMemberItemView> onClick;
     public Image rankImage;
     public TextMeshProUGUI rankText;
     public Sprite secondRankSprite;

@@ -10,7 +10,7 @@ using Zenject;
 
 public class GroupProfileScrollController : MonoBehaviour, IEnhancedScrollerDelegate 
 {
-    public GroupMemeberItemView cellViewPrefab;
+    public GroupMemberItemView cellViewPrefab;
     public Action<GroupDetailsMemberServiceOutput> onClick;
     public EnhancedScroller scroller;
 
@@ -43,7 +43,7 @@ public class GroupProfileScrollController : MonoBehaviour, IEnhancedScrollerDele
         scroller.RefreshActiveCellViews();
     }
 
-    private void CellViewSelected(GroupMemeberItemView view)
+    private void CellViewSelected(GroupMemberItemView view)
     {
         onClick?.Invoke(data[view.dataIndex]);
     }
@@ -55,7 +55,7 @@ public class GroupProfileScrollController : MonoBehaviour, IEnhancedScrollerDele
 
     public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)
     {
-        var cellView = scroller.GetCellView(cellViewPrefab) as GroupMemeberItemView;
+        var cellView = scroller.GetCellView(cellViewPrefab) as GroupMemberItemView;
         var item = data[dataIndex];
         cellView.name = $"Id {item.id}";
         cellView.Inject(_diContainer);
