@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Sysavan.Tests
 {
-    // Issue 7: the home shell, games menu, first-run dialogs, news, the game hub's pushes and the push token.
+    // The home shell, games menu, first-run dialogs, news, the game hub's pushes and the push token.
     [Collection("PersistentDataPath")]
     public class HomeTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Sysavan.Tests
 {
-    // Issue 15: the settings tab: account, sound, chat and notifications, reports, FAQ, quiz questions, rating.
+    // The settings tab: account, sound, chat and notifications, reports, FAQ, quiz questions, rating.
     [Collection("PersistentDataPath")]
     public class SettingsTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Sysavan.Tests
 {
-    // Issue 14: the shop tab and its market purchases, the avatar shop, renaming, experience accelerators, rewarded ads.
+    // The shop tab and its market purchases, the avatar shop, renaming, experience accelerators, rewarded ads.
     [Collection("PersistentDataPath")]
     public class ShopTests
     {

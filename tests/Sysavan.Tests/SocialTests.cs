@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Sysavan.Tests
 {
-    // Issue 13: friends, user search, the user card and profile, rankings, leagues, statistics.
+    // Friends, user search, the user card and profile, rankings, leagues, statistics.
     [Collection("PersistentDataPath")]
     public class SocialTests
     {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Sysavan.Tests
 {
-    // Issue 16: the first-run guided games (the home tab's tutorial director) and the questions' mini-game tutorials.
+    // The first-run guided games (the home tab's tutorial director) and the questions' mini-game tutorials.
     [Collection("PersistentDataPath")]
     public class TutorialTests
     {
