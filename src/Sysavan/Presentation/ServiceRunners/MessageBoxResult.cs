@@ -50,7 +50,7 @@ namespace Sysavan.Presentation.ServiceRunners
                 switch (retryMode)
                 {
                     case RetryMode.NoRetry:
-                        if (messageBox.selectedButton == 1)
+                        if (messageBox.selectedButton == MessageBox.Button.Ok)
                         {
                             selectedButton = ButtonType.OK;
                             onOK?.Invoke();
@@ -62,7 +62,7 @@ namespace Sysavan.Presentation.ServiceRunners
                         }
                         break;
                     case RetryMode.RetryOrCancel:
-                        if (messageBox.selectedButton == 2)
+                        if (messageBox.selectedButton == MessageBox.Button.Yes)
                         {
                             selectedButton = ButtonType.Retry;
                             onRetry?.Invoke();
@@ -74,7 +74,7 @@ namespace Sysavan.Presentation.ServiceRunners
                         }
                         break;
                     case RetryMode.RetryOrQuit:
-                        if (messageBox.selectedButton == 2)
+                        if (messageBox.selectedButton == MessageBox.Button.Yes)
                         {
                             selectedButton = ButtonType.Retry;
                             onRetry?.Invoke();

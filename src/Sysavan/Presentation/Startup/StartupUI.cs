@@ -412,7 +412,7 @@ namespace Sysavan.Presentation.Startup
                 .Open("بروزرسانی اجباری", updateMessage, Commands.OkCancel, MessageType.Error);
             msgBox.onClose += (dialogBox) =>
             {
-                if ((dialogBox as MessageBox).selectedButton == 1)
+                if ((dialogBox as MessageBox).selectedButton == MessageBox.Button.Ok)
                 {
                     Application.OpenURL(updateLink);
                     return;
@@ -427,7 +427,7 @@ namespace Sysavan.Presentation.Startup
                 .Open("بروزرسانی", updateMessage, Commands.YesNo, MessageType.Question);
             msgBox.onClose += (dialogBox) =>
             {
-                if ((dialogBox as MessageBox).selectedButton == 2)
+                if ((dialogBox as MessageBox).selectedButton == MessageBox.Button.Yes)
                 {
                     Application.OpenURL(updateLink);
                     return;

@@ -12,7 +12,7 @@ namespace Sysavan.Core.Views.PageNavigations
         public RectTransform[] pages;
 
 
-        public RectTransform activePage => activePageIndex != -1 ? pages[activePageIndex] : null;
+        public RectTransform activePage => activePageIndex != NOT_ASSIGNED_PAGE_INDEX ? pages[activePageIndex] : null;
         public int activePageIndex { get; private set; }
         public bool isInTransition { get; private set; }
         public PageNavigationMotion motion { get; private set; }

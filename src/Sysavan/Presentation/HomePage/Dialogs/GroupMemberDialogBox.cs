@@ -361,7 +361,7 @@ namespace Sysavan.Presentation.HomePage.Dialogs
 
             void onClose(DialogBox dialogBox)
             {
-                if ((dialogBox as MessageBox).selectedButton == 2)
+                if ((dialogBox as MessageBox).selectedButton == MessageBox.Button.Yes)
                 {
                     onDone();
                 }

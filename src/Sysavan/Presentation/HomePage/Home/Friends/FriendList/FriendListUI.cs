@@ -90,7 +90,7 @@ namespace Sysavan.Presentation.HomePage.Home.Friends.FriendList
             DialogBoxManager.Get<MessageBox>(null).Open("هشدار", "مطمئنی؟", 6, MessageType.YesNo).onClose += (dialog) =>
             {
                 var messageBox = dialog as MessageBox;
-                if (messageBox.selectedButton == 2)
+                if (messageBox.selectedButton == MessageBox.Button.Yes)
                 {
                     RemoveFriend(friendId);
                 }

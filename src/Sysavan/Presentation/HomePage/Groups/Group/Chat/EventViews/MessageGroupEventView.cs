@@ -192,7 +192,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                         .Open("هشدار", "مطمئنی که می‌خوای پاک کنی؟", 14))
                         .onClose += (dialog) =>
                                     {
-                                        if ((dialog as MessageBox).selectedButton != 2)
+                                        if ((dialog as MessageBox).selectedButton != MessageBox.Button.Yes)
                                             return;
                                         Delete();
                                     };
@@ -229,7 +229,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
                     .Open("هشدار", "مطمئنی که می‌خوای گزارش بدی؟", 14))
                     .onClose += (dialog) =>
                                 {
-                                    if ((dialog as MessageBox).selectedButton != 2)
+                                    if ((dialog as MessageBox).selectedButton != MessageBox.Button.Yes)
                                         return;
                                     Report();
                                 };
