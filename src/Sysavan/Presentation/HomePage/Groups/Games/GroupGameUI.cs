@@ -165,7 +165,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
 
                     Hide();
 
-                    groupGameHistoryUI.Open(this as IPage);
+                    groupGameHistoryUI.Open(this);
                     groupGameHistoryUI.Initialize(serviceResponse.output.Reverse().ToList());
 
                     return true;
@@ -286,7 +286,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
                 {
                     Hide();
 
-                    groupGameStatusUI.Open(this as IPage);
+                    groupGameStatusUI.Open(this);
                     groupGameStatusUI.Initialize(serviceResponse.output, GroupGameStatusViewMode.CurrentGame,
                         gameDurationHours, gameEntryCoins);
 
@@ -438,7 +438,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games
         {
             Hide();
 
-            groupGameStatusUI.Open(this as IPage);
+            groupGameStatusUI.Open(this);
             groupGameStatusUI.Initialize(data, GroupGameStatusViewMode.History, gameDurationHours, gameEntryCoins);
         }
         
