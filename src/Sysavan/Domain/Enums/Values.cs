@@ -113,7 +113,7 @@ namespace Sysavan.Domain.Enums
         Finished = 3,
         Running = Playing,
         TimeOutLose = FirstPlayerTimeIsUp,
-        TimeOutTie = SecondPlayerTimeIsUp,
+        TimeOutWin = SecondPlayerTimeIsUp,
         ShowingScore = Finished,
     }
 

@@ -110,7 +110,7 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
                         UserPoint.Color.color = OtherUserPoint.Color.color = Result.Color.color = Color.green;
                     }
                     break;
-                case GameState.TimeOutTie:
+                case GameState.TimeOutWin:
                     UserPoint.Object.SetActive(false);
                     OtherUserPoint.Object.SetActive(false);
                     TimeIsUp.Object.SetActive(true);
