@@ -487,7 +487,7 @@ namespace GameServer
                     var first = g.firstUser.id == me;
                     var result = first ? g.firstUserGameResult : g.secondUserGameResult;
                     var other = first ? g.secondUser : g.firstUser;
-                    return new GameHistoryApiOuput
+                    return new GameHistoryApiOutput
                     {
                         coins = result.coinsReward, experience = result.experienceReward, score = result.receivedScore, endDate = g.endDate.Value,
                         gameState = g.gameState, gameType = g.gameType, isGameStarter = first, userPoints = Points(g, me),

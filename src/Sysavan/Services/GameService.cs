@@ -198,22 +198,22 @@ namespace Sysavan.Services
             );
         }
 
-        public IEnumerator GetGamesHistory(System.Action<ServiceResponse<GameHistoryServiceOuput[]>> callback)
+        public IEnumerator GetGamesHistory(System.Action<ServiceResponse<GameHistoryServiceOutput[]>> callback)
         {
             if (_internetReachabilityChecker.IsNotReachable())
             {
-                callback.Invoke(new ServiceResponse<GameHistoryServiceOuput[]>().MarkAsUnreachableInternet());
+                callback.Invoke(new ServiceResponse<GameHistoryServiceOutput[]>().MarkAsUnreachableInternet());
                 yield break;
             }
 
             yield return _gameApi.GetGamesHistory(
                 (apiResponse) => {
-                    GameHistoryServiceOuput[] gameHistoryServiceOuput = null;
+                    GameHistoryServiceOutput[] gameHistoryServiceOutput = null;
 
                     if (apiResponse.payload != null)
                     {
-                        gameHistoryServiceOuput = apiResponse.payload.Select(
-                            (item) => new GameHistoryServiceOuput
+                        gameHistoryServiceOutput = apiResponse.payload.Select(
+                            (item) => new GameHistoryServiceOutput
                             {
                                 coins = item.coins,
                                 endDate = item.endDate,
@@ -232,7 +232,7 @@ namespace Sysavan.Services
                         ).ToArray();
                     }
 
-                    callback.Invoke(_serviceResponseHandler.Handle(apiResponse, gameHistoryServiceOuput));
+                    callback.Invoke(_serviceResponseHandler.Handle(apiResponse, gameHistoryServiceOutput));
                 }
             );
         }

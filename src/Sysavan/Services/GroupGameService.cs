@@ -28,7 +28,7 @@ namespace Sysavan.Services
         private readonly IRepository _repository;
         private readonly IServiceResponseHandler _serviceResponseHandler;
         private GroupGameAnswerCache _groupGameAnswerCache;
-        public bool isLatesetQuestionSeenButNotSubmitted { get; private set; }
+        public bool isLatestQuestionSeenButNotSubmitted { get; private set; }
 
         public GroupGameService(IGroupGameApi groupGameApi, IServiceResponseHandler serviceResponseHandler, InternetReachabilityChecker internetReachabilityChecker, IJsonService jsonService, IGroupService groupService, ICryptographyService cryptographyService, IQuestionDeserializer questionDeserializer, IAccountService accountService, IRepository repository)
         {
@@ -164,7 +164,7 @@ namespace Sysavan.Services
                             _repository.Update(_groupGameAnswerCache);
                         }
                     }
-                    isLatesetQuestionSeenButNotSubmitted = result.groupGameRounds.Any(r => r.teammateRound?.userId == _accountService.userId && !r.teammateRound.finished && !_groupGameAnswerCache.hasSubmitted);
+                    isLatestQuestionSeenButNotSubmitted = result.groupGameRounds.Any(r => r.teammateRound?.userId == _accountService.userId && !r.teammateRound.finished && !_groupGameAnswerCache.hasSubmitted);
                 }
 
                 callback(_serviceResponseHandler.Handle(apiResponse, result));

@@ -14,7 +14,7 @@ namespace Sysavan.Services
         IEnumerator ChangeCategories(long gameId, string roundId, Action<ServiceResponse<Category[]>> callback);
         IEnumerator GetChat(long gameId, Action<ServiceResponse<GameChatServiceOutput>> callback);
         IEnumerator GetGame(long gameId, Action<ServiceResponse<GameServiceModel>> callback);
-        IEnumerator GetGamesHistory(Action<ServiceResponse<GameHistoryServiceOuput[]>> callback);
+        IEnumerator GetGamesHistory(Action<ServiceResponse<GameHistoryServiceOutput[]>> callback);
         IEnumerator GetMatchQuestions(Category category, long gameId, string roundId, Action<ServiceResponse<MatchQuestionsServiceOutput>> callback);
         IEnumerator MarkQuestionsAsSeen(long gameId, string gameTurnId, Action<ServiceResponse> callback);
         IEnumerator NewFriendlyMatch(long requesterId, Action<ServiceResponse<NewFriendlyMatchServiceOutput>> callback);

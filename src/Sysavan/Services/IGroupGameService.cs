@@ -10,7 +10,7 @@ namespace Sysavan.Services
 {
     public interface IGroupGameService
     {
-        bool isLatesetQuestionSeenButNotSubmitted { get; }
+        bool isLatestQuestionSeenButNotSubmitted { get; }
         void ClearCache();
         IEnumerator ConfirmStartGame(long roundId, Action<ServiceResponse> callback);
         IEnumerator GetCurrentGame(Action<ServiceResponse<GroupGameServiceOutput>> callback);

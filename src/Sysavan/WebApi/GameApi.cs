@@ -93,11 +93,11 @@ namespace Sysavan.WebApi
             callback(_httpResponseHandler.Handle<GameChatApiOutput>(request));
         }
 
-        public IEnumerator GetGamesHistory(Action<HttpResponse<GameHistoryApiOuput[]>> callback)
+        public IEnumerator GetGamesHistory(Action<HttpResponse<GameHistoryApiOutput[]>> callback)
         {
             var request = _httpRequest.Get(_urlService.CreateUrl("Games/GetGamesHistory"));
             yield return request.SendWebRequest();
-            callback(_httpResponseHandler.Handle<GameHistoryApiOuput[]>(request));
+            callback(_httpResponseHandler.Handle<GameHistoryApiOutput[]>(request));
         }
 
         public IEnumerator GetMatchQuestions(Category category,

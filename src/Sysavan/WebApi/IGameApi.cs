@@ -12,7 +12,7 @@ namespace Sysavan.WebApi
         IEnumerator ChangeCategories(long gameId, string roundId, System.Action<HttpResponse<Category[]>> callback);
         IEnumerator GetGame(long gameId, System.Action<HttpResponse<GameApiModel>> callback);
         IEnumerator GetGameChat(long gameId, System.Action<HttpResponse<GameChatApiOutput>> callback);
-        IEnumerator GetGamesHistory(System.Action<HttpResponse<GameHistoryApiOuput[]>> callback);
+        IEnumerator GetGamesHistory(System.Action<HttpResponse<GameHistoryApiOutput[]>> callback);
         IEnumerator GetMatchQuestions(Category category, long gameId, string roundId, System.Action<HttpResponse<MatchQuestionsApiOutput>> callback);
         IEnumerator MarkQuestionsAsSeen(long gameId, string gameTurnId, System.Action<HttpResponse> callback);
         IEnumerator NewFriendlyMatch(long requesterId, System.Action<HttpResponse<NewFriendlyMatchApiOutput>> callback);

@@ -35,7 +35,7 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
         [Header("ListView")]
         public HistoryItemView historyItemViewPrefab;
         public Transform historyListViewContainer;
-        private ListView<GameHistoryServiceOuput, HistoryItemView> _historyListView;
+        private ListView<GameHistoryServiceOutput, HistoryItemView> _historyListView;
 
         public void OnActivate()
         {
@@ -44,7 +44,7 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
 
         private void GetGameHistory()
         {
-            ServiceResponse<GameHistoryServiceOuput[]> serviceResponse = null;
+            ServiceResponse<GameHistoryServiceOutput[]> serviceResponse = null;
             _serviceRunner.Run(_gameService.GetGamesHistory(response => serviceResponse = response), false, AsyncTaskPriority.High).onFinish = delegate
             {
                 if (serviceResponse.isHandled)
@@ -78,11 +78,11 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
 
         private void InitializeHistoryList()
         {
-            _historyListView = new ListView<GameHistoryServiceOuput, HistoryItemView>((GameHistoryServiceOuput item, HistoryItemView view) => {
+            _historyListView = new ListView<GameHistoryServiceOutput, HistoryItemView>((GameHistoryServiceOutput item, HistoryItemView view) => {
                 view = view ?? _diContainer.InstantiatePrefab(historyItemViewPrefab, historyListViewContainer).GetComponent<HistoryItemView>();
                 view.Set(item.otherUserId, item.otherUserDisplayName, item.otherUserAvatarPartIds, item.otherUserLevel, item.score, item.coins, item.isGameStarter, item.otherUserPoints, item.userPoints, item.endDate, item.gameState, item.gameType);
                 return view;
-            }, delegate(GameHistoryServiceOuput item, HistoryItemView view)
+            }, delegate(GameHistoryServiceOutput item, HistoryItemView view)
             {
                 Destroy(view.gameObject);
             }, delegate
@@ -90,7 +90,7 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
             });
         }
 
-        private void PopulateHistoryListView(GameHistoryServiceOuput[] histories)
+        private void PopulateHistoryListView(GameHistoryServiceOutput[] histories)
         {
             if (histories == null || histories.Length == 0)
             {
@@ -104,14 +104,14 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
                 historyListViewContainer.gameObject.SetActive(true);
                 _historyListView.Clear();
                 int num = 0;
-                GameHistoryServiceOuput[] array = histories;
-                foreach (GameHistoryServiceOuput gameHistoryServiceOuput in array)
+                GameHistoryServiceOutput[] array = histories;
+                foreach (GameHistoryServiceOutput gameHistoryServiceOutput in array)
                 {
                     if (num >= 20)
                     {
                         break;
                     }
-                    _historyListView.AddItem(gameHistoryServiceOuput);
+                    _historyListView.AddItem(gameHistoryServiceOutput);
                     num++;
                 }
                 _historyListView.Refresh();

@@ -97,7 +97,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                 {
                     startCount = userRound.answeredCount;
                     
-                    if (!userRound.finished && _groupGameService.isLatesetQuestionSeenButNotSubmitted)
+                    if (!userRound.finished && _groupGameService.isLatestQuestionSeenButNotSubmitted)
                     {
                         startCount++;
                     }
