@@ -138,7 +138,7 @@ namespace Sysavan.Tests
             var messaging = p.Service<IMessagingService>();
             lock (p.server.state)
                 Assert.Equal(new[] { "اول", "سلام حریف", "2" }, match.chat.Select(m => messaging.Decode(m.message))
-                    .Select(m => m.type == Sysavan.Services.Models.Messaging.MessageType.Text ? messaging.GetTextFromMessage(m) : messaging.GetStickerFromMessage(m).ToString()));
+                    .Select(m => m.type == Sysavan.Services.Models.Messaging.MessageType.Text ? messaging.GetTextFromMessage(m) : messaging.GetStickerIdFromMessage(m).ToString()));
 
             Send(p, other, messaging.EncodeText("خوبی؟"));
             Assert.True(p.Until(() => Views().Length == 4 && ((GameTextMessageView) Views()[3]).messageText.text == "خوبی؟"));

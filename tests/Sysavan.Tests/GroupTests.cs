@@ -293,7 +293,7 @@ namespace Sysavan.Tests
             var g = p.server.state.groups[101];
             lock (p.server.state)
                 Assert.Equal(new[] { "سلام به همه", "2" }, g.events.Where(e => e.type == GroupEventType.Message).Select(e => messaging.Decode((string) e.chat["message"]))
-                    .Select(m => m.type == Sysavan.Services.Models.Messaging.MessageType.Text ? messaging.GetTextFromMessage(m) : messaging.GetStickerFromMessage(m).ToString()));
+                    .Select(m => m.type == Sysavan.Services.Models.Messaging.MessageType.Text ? messaging.GetTextFromMessage(m) : messaging.GetStickerIdFromMessage(m).ToString()));
 
             Act(p, other, "SendMessage", new { message = messaging.EncodeText("خوش اومدی") });
             Assert.True(p.Until(() => Views<TextMessageGroupEventView>().Length == 2));

@@ -38,7 +38,7 @@ namespace Sysavan.Services
             AppSettings appSettings,
             IStartupService startupService,
             InternetReachabilityChecker internetReachabilityChecker,
-            IUserTokenService accessTokenService)
+            IUserTokenService userTokenService)
         {
             _accountApi = accountApi;
             _cryptographyService = cryptographyService;
@@ -46,7 +46,7 @@ namespace Sysavan.Services
             _appSettings = appSettings;
             _startupService = startupService;
             _internetReachabilityChecker = internetReachabilityChecker;
-            _userTokenService = accessTokenService;
+            _userTokenService = userTokenService;
 
             _startupService.gameDataChanged += StartupService_GameDataChanged;
         }

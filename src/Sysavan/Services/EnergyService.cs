@@ -37,9 +37,9 @@ namespace Sysavan.Services
                     return null;
                 }
 
-                var energyCapacityMinutes = TimeSpan.FromMinutes(minutesToGiveEnergy);
-                var remainingTime = ServerTime.now - _accountService.data.lastReceivedEnergyDate;
-                return energyCapacityMinutes - remainingTime;
+                var energyInterval = TimeSpan.FromMinutes(minutesToGiveEnergy);
+                var elapsedTime = ServerTime.now - _accountService.data.lastReceivedEnergyDate;
+                return energyInterval - elapsedTime;
             }
         }
 
@@ -78,8 +78,8 @@ namespace Sysavan.Services
             }
 
             var remainingEnergyNumber = energyCapacity - account.energies;
-            var remainingTime = now - account.lastReceivedEnergyDate;
-            var energyNumberToAdd = (int) (remainingTime.TotalMinutes / minutesToGiveEnergy);
+            var elapsedTime = now - account.lastReceivedEnergyDate;
+            var energyNumberToAdd = (int) (elapsedTime.TotalMinutes / minutesToGiveEnergy);
 
             if (energyNumberToAdd >= remainingEnergyNumber)
             {
@@ -90,7 +90,7 @@ namespace Sysavan.Services
 
             account.energies += energyNumberToAdd;
             account.lastReceivedEnergyDate =
-                now.AddMinutes(-(remainingTime.TotalMinutes - energyNumberToAdd * minutesToGiveEnergy));
+                now.AddMinutes(-(elapsedTime.TotalMinutes - energyNumberToAdd * minutesToGiveEnergy));
             return account.energies;
         }
 

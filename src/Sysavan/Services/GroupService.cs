@@ -93,8 +93,8 @@ namespace Sysavan.Services
 							}
 						}
 
-						var member2 = currentGroup.GetMember(userId);
-						member2.role = role;
+						var targetMember = currentGroup.GetMember(userId);
+						targetMember.role = role;
 					}
 					
 					if (apiResponse.resultCode == ApiResultCode.NotFound)

@@ -18,7 +18,7 @@ namespace Sysavan.Services
         Dictionary<int, StickerDescriptor[]> GetAvailableStickerPacks();
         Sprite GetPackIcon(int packId);
         StickerDescriptor GetSticker(int id);
-        int GetStickerFromMessage(MessageModel model);
+        int GetStickerIdFromMessage(MessageModel model);
         string GetTextFromMessage(MessageModel model);
         void LoadStickers(string path);
     }

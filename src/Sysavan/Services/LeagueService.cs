@@ -16,11 +16,11 @@ namespace Sysavan.Services
         readonly ILeagueApi _leagueApi;
 
         public LeagueService(
-            ILeagueApi usersApi,
+            ILeagueApi leagueApi,
             IServiceResponseHandler serviceResponseHandler,
             InternetReachabilityChecker internetReachabilityChecker)
         {
-            _leagueApi = usersApi;
+            _leagueApi = leagueApi;
             _serviceResponseHandler = serviceResponseHandler;
             _internetReachabilityChecker = internetReachabilityChecker;
         }

@@ -105,7 +105,7 @@ namespace Sysavan.Services
             return sticker;
         }
 
-        public int GetStickerFromMessage(MessageModel model)
+        public int GetStickerIdFromMessage(MessageModel model)
         {
             if (model.type == MessageType.Sticker)
             {

@@ -12,9 +12,9 @@ namespace Sysavan.Services.Infrastructure
         public Action onYouAreNotInGroup;
         private readonly IUserTokenService _userTokenService;
 
-        public ResponsePreprocessorService(IUserTokenService accessTokenService)
+        public ResponsePreprocessorService(IUserTokenService userTokenService)
         {
-            _userTokenService = accessTokenService;
+            _userTokenService = userTokenService;
         }
 
         public bool Handle(ServiceResponse serviceResponse)

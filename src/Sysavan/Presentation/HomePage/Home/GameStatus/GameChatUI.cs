@@ -220,7 +220,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
                         var sticker =
                             _messagingService.GetSticker(
-                                _messagingService.GetStickerFromMessage(message));
+                                _messagingService.GetStickerIdFromMessage(message));
 
                         (view as GameStickerMessageView).Set(item.userId,
                             sticker.sprite, item.createdDate);

@@ -19,7 +19,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Group.Chat.EventViews
         {
             userInfoView.Set(user.id, user.displayName, user.avatarPartIds, 0, user.level);
             groupRoleText.text = user.role.GetDisplayName();
-            stickerImage.sprite = messagingService.GetSticker(messagingService.GetStickerFromMessage(data.message)).sprite;
+            stickerImage.sprite = messagingService.GetSticker(messagingService.GetStickerIdFromMessage(data.message)).sprite;
         }
     }
 }
