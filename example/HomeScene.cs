@@ -173,7 +173,7 @@ namespace Example
             var avatarPopup = avatarShop.AvatarPopup = Add<AvatarPopup>(avatarShop, "AvatarPopup");
             avatarPopup.Avatars = Enumerable.Range(0, 4).Select(i => Add<GroupAvatar>(avatarPopup, "groupAvatar" + i)).ToList();
             foreach (var groupAvatar in avatarPopup.Avatars) groupAvatar.gameObject.AddComponent<Button>().onClick.AddListener(groupAvatar.Preview);
-            avatarPopup.gameObject.AddComponent<Button>().onClick.AddListener(avatarPopup.DeactivePanel);
+            avatarPopup.gameObject.AddComponent<Button>().onClick.AddListener(avatarPopup.DeactivatePanel);
             avatarPopup.gameObject.SetActive(false);
             var avatarCell = Template<AvatarShopCellView>();
             avatarCell.rowCellViews = Enumerable.Range(0, 3).Select(i => Add<ShopAvatar>(avatarCell, "shopAvatar" + i)).ToArray();

@@ -32,14 +32,14 @@ public class LeagueItemView : EnhancedScrollerCellView
     {
     }
 
-    public void Inject(DiContainer diCotainer)
+    public void Inject(DiContainer diContainer)
     {
         if (_injected)
         {
             return;
         }
 
-        diCotainer.InjectGameObject(this.gameObject);
+        diContainer.InjectGameObject(this.gameObject);
 
         _injected = true;
     }

@@ -29,10 +29,10 @@ public class LeagueScrollController : MonoBehaviour, IEnhancedScrollerDelegate
 
     [Inject]
     public void InjectServices(
-        DiContainer diCotainer
+        DiContainer diContainer
         )
     {
-        _diContainer = diCotainer;
+        _diContainer = diContainer;
     }
 
     public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)

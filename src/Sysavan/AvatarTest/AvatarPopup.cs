@@ -12,7 +12,7 @@ namespace Sysavan.AvatarTest
         public List<GroupAvatar> Avatars;
         public AvatarShopModel Details;
 
-        public void DeactiveFrames()
+        public void DeactivateFrames()
         {
             foreach (var avatar in Avatars)
             {
@@ -20,9 +20,9 @@ namespace Sysavan.AvatarTest
             }
         }
 
-        public void DeactivePanel()
+        public void DeactivatePanel()
         {
-            AvatarShopUI.Instance.DeactiveAllButtonBuyShopAvatars();
+            AvatarShopUI.Instance.DeactivateAllButtonBuyShopAvatars();
             Deselect();
         }
 
@@ -33,7 +33,7 @@ namespace Sysavan.AvatarTest
 
         public void Set(AvatarPartType avatarPartType, List<AvatarShopModel> avatars)
         {
-            DeactiveAvatars();
+            DeactivateAvatars();
             gameObject.SetActive(true);
             switch (avatarPartType)
             {
@@ -66,7 +66,7 @@ namespace Sysavan.AvatarTest
             }
         }
 
-        private void DeactiveAvatars()
+        private void DeactivateAvatars()
         {
             foreach (var groupAvatar in Avatars)
             {

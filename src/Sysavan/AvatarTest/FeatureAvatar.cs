@@ -61,7 +61,7 @@ namespace Sysavan.AvatarTest
 
         public void SetAvatarPart(UserAvatarView avatar)
         {
-            if (!avatar.CheckSupporte(Details.avatarPartId, Details.avatarType))
+            if (!avatar.CheckSupported(Details.avatarPartId, Details.avatarType))
             {
                 return;
             }

@@ -10,7 +10,7 @@ namespace Sysavan.AvatarTest
         {
             var avatarShopUI = AvatarShopUI.Instance;
             avatarShopUI.SetDefaultAvatar();
-            avatarShopUI.AvatarPopup.DeactiveFrames();
+            avatarShopUI.AvatarPopup.DeactivateFrames();
 
             avatarShopUI.AvatarPopup.Details = Details;
             Frame.enabled = true;

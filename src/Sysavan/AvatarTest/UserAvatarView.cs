@@ -35,7 +35,7 @@ namespace Sysavan.AvatarTest
 
             parts = _avatarService.GetAvatarPartIds(avatarPartIds);
 
-            if (!CheckSupporte(avatarPartIds))
+            if (!CheckSupported(avatarPartIds))
             {
                 return;
             }
@@ -50,7 +50,7 @@ namespace Sysavan.AvatarTest
             SetBackground(_avatarService.PartId(parts, 7000, 8000));
         }
 
-        public bool CheckSupporte(string avatarPartIds)
+        public bool CheckSupported(string avatarPartIds)
         {
             NotSupported.gameObject.SetActive(false);
             if (!_avatarService.IsAllAvatars(_avatarService.GetAvatarPartIds(avatarPartIds)))
@@ -74,7 +74,7 @@ namespace Sysavan.AvatarTest
             return true;
         }
         
-        public bool CheckSupporte(int avatarPartId, AvatarPartType avatarPartType)
+        public bool CheckSupported(int avatarPartId, AvatarPartType avatarPartType)
         {
             NotSupported.gameObject.SetActive(false);
             if (!_avatarService.IsPartAvatar(avatarPartId, avatarPartType))

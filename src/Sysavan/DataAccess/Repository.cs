@@ -37,7 +37,7 @@ namespace Sysavan.DataAccess
             Predicate<string> filter = null;
             if (entities?.Length > 0)
             {
-                filter = (entitiyId) => Array.Exists(entities, (entity) => entity.entityId == entitiyId);
+                filter = (entityId) => Array.Exists(entities, (entity) => entity.entityId == entityId);
             }
 
             config.storeDataService.DeleteAll(config.entityName, filter);

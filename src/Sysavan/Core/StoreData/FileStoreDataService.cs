@@ -12,7 +12,7 @@ namespace Sysavan.Core.StoreData
     {
         public string directory;
 
-        private const string ENTITIY_NAME_FORMAT = "{0}-{1}.json";
+        private const string ENTITY_NAME_FORMAT = "{0}-{1}.json";
 
         private readonly IJsonService _serializationService;
 
@@ -47,7 +47,7 @@ namespace Sysavan.Core.StoreData
 
         public List<string> ListEntities(string entityName)
         {
-            return Directory.GetFiles(directory, string.Format(ENTITIY_NAME_FORMAT, entityName, "*"))
+            return Directory.GetFiles(directory, string.Format(ENTITY_NAME_FORMAT, entityName, "*"))
                 .Select(filePath =>
                 {
                     var name = Path.GetFileNameWithoutExtension(filePath);
@@ -79,7 +79,7 @@ namespace Sysavan.Core.StoreData
 
         private string CreatePath(string entityName, string entityId)
         {
-            var fileName = string.Format(ENTITIY_NAME_FORMAT, entityName, entityId);
+            var fileName = string.Format(ENTITY_NAME_FORMAT, entityName, entityId);
             return Path.Combine(directory, fileName);
         }
 

@@ -8,7 +8,7 @@ namespace Sysavan.Core.StoreData
 {
     public class PlayerPrefStoreDataService : IStoreDataService
     {
-        private const string ENTITIY_KEY_FORMAT = "{0}-{1}";
+        private const string ENTITY_KEY_FORMAT = "{0}-{1}";
 
         private readonly IJsonService _serializationService;
 
@@ -79,7 +79,7 @@ namespace Sysavan.Core.StoreData
 
         private string CreateKey(string entityName, string entityId)
         {
-            return string.Format(ENTITIY_KEY_FORMAT, entityName, entityId);
+            return string.Format(ENTITY_KEY_FORMAT, entityName, entityId);
         }
 
         private void SaveIndex(string entityName, List<string> ids)

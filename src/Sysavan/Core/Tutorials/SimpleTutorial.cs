@@ -27,7 +27,7 @@ namespace Sysavan.Core.Tutorials
 
         public override void OnComplete()
         {
-            HidePoitner();
+            HidePointer();
             HideTextbox();
 
             base.OnComplete();
@@ -39,7 +39,7 @@ namespace Sysavan.Core.Tutorials
 
             if (dim.enabled)
             {
-                HidePoitner();
+                HidePointer();
                 HideTextbox();
             }
             else
@@ -63,7 +63,7 @@ namespace Sysavan.Core.Tutorials
 
         #region Protected
 
-        protected virtual void HidePoitner()
+        protected virtual void HidePointer()
         {
             if (!pointer) return;
             pointer.gameObject.SetActive(false);
@@ -81,7 +81,7 @@ namespace Sysavan.Core.Tutorials
 
             SetTargetButtonListeners();
 
-            ShowPoitner();
+            ShowPointer();
 
             ShowTextbox();
         }
@@ -106,7 +106,7 @@ namespace Sysavan.Core.Tutorials
             Complete();
         }
 
-        protected virtual void ShowPoitner()
+        protected virtual void ShowPointer()
         {
             if (!pointer) return;
 

@@ -13,7 +13,7 @@ namespace Sysavan.Core.Tutorials
         public void ChangeTransparentTargets(params GameObject[] newTargets)
         {
             transparentTargets = newTargets;
-            dim.ChangeTransparenObjecs(newTargets);
+            dim.ChangeTransparentObjects(newTargets);
         }
 
         public override void OnComplete()

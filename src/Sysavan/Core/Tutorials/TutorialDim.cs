@@ -37,7 +37,7 @@ namespace Sysavan.Core.Tutorials
             PrepareTransparentObject(state, false);
         }
 
-        public void ChangeTransparenObjecs(params GameObject[] gameObjects)
+        public void ChangeTransparentObjects(params GameObject[] gameObjects)
         {
             if (_transparentObjects != null)
             {

@@ -43,8 +43,8 @@ namespace Sysavan.MiniGames.Symmetry
                 foreach (SymmetryQuestion.RowColumn symmetry in Model.verticalSymmetries)
                     VerticalSymmetries.First(x => x.RowColumn.X == symmetry.x && x.RowColumn.Y == symmetry.y).SetActive(true);
 
-                foreach (SymmetryQuestion.RowColumn syymmetry in Model.horizontalSymmetries)
-                    HorizontalSymmetries.First(x => x.RowColumn.X == syymmetry.x && x.RowColumn.Y == syymmetry.y).SetActive(true);
+                foreach (SymmetryQuestion.RowColumn symmetry in Model.horizontalSymmetries)
+                    HorizontalSymmetries.First(x => x.RowColumn.X == symmetry.x && x.RowColumn.Y == symmetry.y).SetActive(true);
 
                 foreach (SymmetryQuestion.RowColumn point in Model.points)
                     Points.First(x => x.RowColumn.X == point.x && x.RowColumn.Y == point.y).IsDefaultAnswer = true;

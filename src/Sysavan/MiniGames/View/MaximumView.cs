@@ -17,7 +17,7 @@ namespace Sysavan.MiniGames.View
 
         int _id;
 
-        bool _isSAnswer;
+        bool _isAnswer;
 
         public int Id
         {
@@ -31,10 +31,10 @@ namespace Sysavan.MiniGames.View
 
         public bool IsAnswer
         {
-            get => _isSAnswer;
+            get => _isAnswer;
             set
             {
-                _isSAnswer = value;
+                _isAnswer = value;
                 Forground.sprite = value ? True : False;
             }
         }

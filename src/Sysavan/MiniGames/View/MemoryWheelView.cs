@@ -120,7 +120,7 @@ namespace Sysavan.MiniGames.View
             }
         }
 
-        bool IsCorrectAnswer(int picureId) => Answers.Any(x => x == picureId);
+        bool IsCorrectAnswer(int pictureId) => Answers.Any(x => x == pictureId);
 
         Vector2 EndPosition(int count, int index)
         {

@@ -41,9 +41,9 @@ namespace Sysavan.MiniGames.View
                 VerticalSymmetries.First(x => x.RowColumn.X == symmetry.x && x.RowColumn.Y == symmetry.y).SetActive(true);
             }
         
-            foreach (var syymmetry in QuestionModel.horizontalSymmetries)
+            foreach (var symmetry in QuestionModel.horizontalSymmetries)
             {
-                HorizontalSymmetries.First(x => x.RowColumn.X == syymmetry.x && x.RowColumn.Y == syymmetry.y).SetActive(true);
+                HorizontalSymmetries.First(x => x.RowColumn.X == symmetry.x && x.RowColumn.Y == symmetry.y).SetActive(true);
             }
 
             foreach (var point in QuestionModel.points)

@@ -17,10 +17,10 @@ namespace Sysavan.MiniGames.WordsTable
                 return;
             WordsTable.StopCoroutine();
             LetterHouse.SelectedLetters.Clear();
-            CheckIsCorrentWord();
+            CheckIsCorrectWord();
         }
 
-        private bool CheckIsCorrentWord()
+        private bool CheckIsCorrectWord()
         {
             WordsTable ws = WordsTable;
             List<string> equalWords = ws.Model.rightWords.Except(ws.userAnswers).ToList();

@@ -60,10 +60,10 @@ namespace Sysavan.MiniGames.WordsTable
                     LettersHouses[i].Letter.Char = Model.characters[i];
                 }
 
-                foreach (int wordLenght in Model.wordsLength)
+                foreach (int wordLength in Model.wordsLength)
                 {
                     Words.Add(Instantiate(WordObject, WordsParent));
-                    Words.LastOrDefault().Length = wordLenght;
+                    Words.LastOrDefault().Length = wordLength;
                 }
             }
             catch

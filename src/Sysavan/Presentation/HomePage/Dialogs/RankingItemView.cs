@@ -53,9 +53,9 @@ namespace Sysavan.Presentation.HomePage.Dialogs {
 
         private bool _injected = false;
         
-        public void Inject(DiContainer diCotainer) {
+        public void Inject(DiContainer diContainer) {
             if (_injected) return;
-            diCotainer.InjectGameObject(gameObject);
+            diContainer.InjectGameObject(gameObject);
             _injected = true;
         }
 

@@ -47,8 +47,8 @@ namespace Sysavan.Presentation.HomePage.Dialogs {
         }
 
         [Inject]
-        public void InjectServices(DiContainer diCotainer) {
-            _diContainer = diCotainer;
+        public void InjectServices(DiContainer diContainer) {
+            _diContainer = diContainer;
         }
 
         // Because this script doesn't hold on to the actual cell prefabs, Unity will throw

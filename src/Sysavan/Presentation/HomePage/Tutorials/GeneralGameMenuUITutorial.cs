@@ -22,7 +22,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials {
 
         // Public Methods
         public override void OnComplete() {
-            HidePoitner();
+            HidePointer();
             HideAllTextboxes();
             base.OnComplete();
         }
@@ -35,7 +35,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials {
             coinsHeaderButton.GetComponent<GraphicRaycaster>().enabled = false;
 
             if (dim.enabled) {
-                HidePoitner();
+                HidePointer();
                 HideAllTextboxes();
             }
         }
@@ -63,7 +63,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials {
             changeDisplayNameTextbox.gameObject.SetActive(false);
         }
 
-        void HidePoitner() {
+        void HidePointer() {
             if (!pointer) {
                 return;
             }

@@ -30,7 +30,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
 
         public override void OnComplete()
         {
-            HidePoitner();
+            HidePointer();
             HideAllTextboxes();
 
             if (_animateButtonIcon != null)
@@ -52,7 +52,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
 
             if (dim.enabled)
             {
-                HidePoitner();
+                HidePointer();
                 HideAllTextboxes();
             }
         }
@@ -111,7 +111,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
             rankedMatchTextbox.gameObject.SetActive(false);
         }
 
-        void HidePoitner()
+        void HidePointer()
         {
             if (!pointer)
                 return;

@@ -38,11 +38,11 @@ namespace Sysavan.Presentation.HomePage.Groups.Ranking
             }
         }
 
-        public void Inject(DiContainer diCotainer, GroupBadgeDescriptor groupBadgeDescriptor)
+        public void Inject(DiContainer diContainer, GroupBadgeDescriptor groupBadgeDescriptor)
         {
             if (_injected)
                 return;
-            diCotainer.InjectGameObject(gameObject);
+            diContainer.InjectGameObject(gameObject);
 
             _groupBadgeDescriptor = groupBadgeDescriptor;
             _injected = true;

@@ -58,9 +58,9 @@ namespace Sysavan.Presentation.HomePage.Groups.Ranking
         }
 
         [Inject]
-        public void InjectServices(DiContainer diCotainer, GroupBadgeDescriptor groupBadgeDescriptor)
+        public void InjectServices(DiContainer diContainer, GroupBadgeDescriptor groupBadgeDescriptor)
         {
-            _diContainer = diCotainer;
+            _diContainer = diContainer;
             _groupBadgeDescriptor = groupBadgeDescriptor;
         }
 

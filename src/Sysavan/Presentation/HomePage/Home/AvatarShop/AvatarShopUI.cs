@@ -71,7 +71,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerBackground.SetData(Data(7000, 8000, AvatarPartType.Background));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerBackground.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
@@ -88,14 +88,14 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerClothe.SetData(GroupIdData(6000, 7000, AvatarPartType.Clothe));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerClothe.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
             ButtonAvatars.First(x => x.Type == AvatarPartType.Clothe).Image.color = Color.green;
         }
 
-        public void DeactiveAllButtonBuyShopAvatars()
+        public void DeactivateAllButtonBuyShopAvatars()
         {
             foreach (var shopAvatar in ShopAvatars) shopAvatar.SetActiveBuyButton(false);
         }
@@ -118,7 +118,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerEye.SetData(Data(2000, 3000, AvatarPartType.Eye));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerEye.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
@@ -130,7 +130,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerFace.SetData(Data(5000, 6000, AvatarPartType.Face));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerFace.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
@@ -147,7 +147,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerGlasses.SetData(Data(8000, 9000, AvatarPartType.Glasses));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerGlasses.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
@@ -160,7 +160,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             ClearShopAvatar();
             AudioPlayer.instance.Play("AudioClick");
             scrollControllerHair.SetData(GroupIdData(1000, 2000, AvatarPartType.Hair));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerHair.gameObject.SetActive(true);
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
             ButtonAvatars.First(x => x.Type == AvatarPartType.Hair).Image.color = Color.green;
@@ -195,7 +195,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerMouth.SetData(GroupIdData(3000, 4000, AvatarPartType.Mouth));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerMouth.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
@@ -207,7 +207,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             SetDefaultAvatar();
             ClearShopAvatar();
             scrollControllerNose.SetData(Data(4000, 5000, AvatarPartType.Nose));
-            DeactiveAllScroller();
+            DeactivateAllScroller();
             scrollControllerNose.gameObject.SetActive(true);
             AudioPlayer.instance.Play("AudioClick");
             ButtonAvatars.ForEach(x => { x.Image.color = Color.white; });
@@ -231,7 +231,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
                 return;
             }
 
-            DeactiveAllButtonBuyShopAvatars();
+            DeactivateAllButtonBuyShopAvatars();
             DeactiveIsSelected(details);
             shopAvatar.SetActiveBuyButton(true);
             details.isSelect = true;
@@ -534,7 +534,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             return models;
         }
 
-        void DeactiveAllScroller()
+        void DeactivateAllScroller()
         {
             scrollControllerEye.gameObject.SetActive(false);
             scrollControllerNose.gameObject.SetActive(false);

@@ -18,9 +18,9 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop.Scroller
         private DiContainer _diContainer;
         
         [Inject]
-        public void InjectServices(DiContainer diCotainer)
+        public void InjectServices(DiContainer diContainer)
         {
-            _diContainer = diCotainer;
+            _diContainer = diContainer;
         }
         
         public void SetData(List<AvatarShopModel> data)
