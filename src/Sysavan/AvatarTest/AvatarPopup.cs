@@ -84,14 +84,14 @@ namespace Sysavan.AvatarTest
                     hair.gameObject.SetActive(!value);
                 }
 
-                foreach (var hair in groupAvatar.Avatar.Cloth)
+                foreach (var cloth in groupAvatar.Avatar.Cloth)
                 {
-                    hair.gameObject.SetActive(value);
+                    cloth.gameObject.SetActive(value);
                 }
 
-                foreach (var hair in groupAvatar.Avatar.Mouth)
+                foreach (var mouth in groupAvatar.Avatar.Mouth)
                 {
-                    hair.gameObject.SetActive(false);
+                    mouth.gameObject.SetActive(false);
                 }
             }
         }
@@ -106,14 +106,14 @@ namespace Sysavan.AvatarTest
                     hair.gameObject.SetActive(false);
                 }
 
-                foreach (var hair in groupAvatar.Avatar.Cloth)
+                foreach (var cloth in groupAvatar.Avatar.Cloth)
                 {
-                    hair.gameObject.SetActive(false);
+                    cloth.gameObject.SetActive(false);
                 }
 
-                foreach (var hair in groupAvatar.Avatar.Mouth)
+                foreach (var mouth in groupAvatar.Avatar.Mouth)
                 {
-                    hair.gameObject.SetActive(true);
+                    mouth.gameObject.SetActive(true);
                 }
             }
         }
