@@ -32,9 +32,9 @@ namespace Sysavan.MiniGames.CardGames
 
             if (remainingWidth >= 0f && remainingHeight >= 0f)
             {
-                float add = moreHeight / moreWidth;
-                keyValues.Add(keyWidth, width * add);
-                keyValues.Add(keyHeight, height * add);
+                float scale = moreHeight / moreWidth;
+                keyValues.Add(keyWidth, width * scale);
+                keyValues.Add(keyHeight, height * scale);
             }
             else if (remainingWidth < 0f && remainingHeight < 0f)
             {
