@@ -74,7 +74,7 @@ namespace Sysavan.Tests
             var ui = status.questionUI;
             var game = ui.SelectCategory.Multichoice;
             var sent = false;
-            status.roundListUI.onAnswersSubmited += _ => sent = true;
+            status.roundListUI.onAnswersSubmitted += _ => sent = true;
             for (var i = 0; i < right.Length;)
             {
                 Assert.True(p.Until(() => game.IsGameRun || status.selectGameCategoryUI.isOpen || ui.isOpen && ui.viewMode == QuestionViewMode.Tutorial

@@ -101,7 +101,7 @@ namespace Sysavan.Presentation
         public const string EmailNotConfirmed =
             "ایمیلت تایید نشده";
 
-        public const string EmailConfirmaionSent =
+        public const string EmailConfirmationSent =
             "کد فعال سازی به ایمیلت ارسال شد." +
             " به ایمیلت سر بزن و با زدن روی لینک، ایمیلت رو تایید کن";
 
@@ -189,7 +189,7 @@ namespace Sysavan.Presentation
 
         public const string ElapsedSeconds = "همین الان";
 
-        public const string ElapsedMiniutes = "دقیقه پیش";
+        public const string ElapsedMinutes = "دقیقه پیش";
 
         public const string ElapsedHours = "ساعت پیش";
 
@@ -496,7 +496,7 @@ namespace Sysavan.Presentation
             "{0} در گروه دیگری است";
 
         public const string Donors = "اهدا کنندگان: ";
-        public const string YourJoingRequestAccepted = "درخواست عضویتت در گروه پذیرفته شد";
+        public const string YourJoiningRequestAccepted = "درخواست عضویتت در گروه پذیرفته شد";
         #endregion
 
 

@@ -351,7 +351,7 @@ namespace Sysavan.Presentation.HomePage {
                 return;
             }
 
-            homeUI.gameMenuUI.isPostpondingPromptFriendlyGameRequests = true;
+            homeUI.gameMenuUI.isPostponingPromptFriendlyGameRequests = true;
             var dialog = DialogBoxManager.Get<DailyRewardDialogBox>("DailyRewardDialogBox");
             _diContainer.InjectGameObject(dialog.gameObject);
             dialog.GetComponent<Canvas>().sortingOrder--;
@@ -368,7 +368,7 @@ namespace Sysavan.Presentation.HomePage {
             }
 
             _accountService.isFirstRun = false;
-            homeUI.gameMenuUI.isPostpondingPromptFriendlyGameRequests = true;
+            homeUI.gameMenuUI.isPostponingPromptFriendlyGameRequests = true;
             var dialog = DialogBoxManager.Get<RedeemInviterCodeDialogBox>("RedeemInviterCodeDialogBox");
             _diContainer.InjectGameObject(dialog.gameObject);
             dialog.GetComponent<Canvas>().sortingOrder--;

@@ -125,20 +125,20 @@ namespace Sysavan.Presentation.HomePage.Shops
                 BuyTutorialFreeProduct(coinPack);
                 return;
             }
-            ServiceResponse<OrderServiceOutput> serviceResonpse = null;
+            ServiceResponse<OrderServiceOutput> serviceResponse = null;
             _serviceRunner
-                .Run(_marketService.Order(coinPack.id, response => { serviceResonpse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
+                .Run(_marketService.Order(coinPack.id, response => { serviceResponse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
                 {
-                    if (serviceResonpse.isHandled)
+                    if (serviceResponse.isHandled)
                         return true;
-                    if (serviceResonpse.isSucceeded)
+                    if (serviceResponse.isSucceeded)
                     {
                         PurchaseProduct(
-                            serviceResonpse.output.developerPayload,
-                            serviceResonpse.output.sku,
-                            (purchasedAlredy) =>
+                            serviceResponse.output.developerPayload,
+                            serviceResponse.output.sku,
+                            (purchasedAlready) =>
                             {
-                                if (!purchasedAlredy)
+                                if (!purchasedAlready)
                                 {
                                     _accountService.data.coins += coinPack.amount;
                                     if (coinPack.oneTimeOffer)
@@ -156,27 +156,27 @@ namespace Sysavan.Presentation.HomePage.Shops
                         );
                         return true;
                     }
-                    _serviceRunner.Prompt(serviceResonpse, RetryMode.RetryOrCancel).onRetry = () => { BuyCoinPack(coinPack); };
+                    _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrCancel).onRetry = () => { BuyCoinPack(coinPack); };
                     return true;
                 };
         }
 
         private void BuyEnergyPack(EnergyModel energyPack)
         {
-            ServiceResponse<OrderServiceOutput> serviceResonpse = null;
+            ServiceResponse<OrderServiceOutput> serviceResponse = null;
             _serviceRunner
-                .Run(_marketService.Order(energyPack.id, response => { serviceResonpse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
+                .Run(_marketService.Order(energyPack.id, response => { serviceResponse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
                 {
-                    if (serviceResonpse.isHandled)
+                    if (serviceResponse.isHandled)
                         return true;
-                    if (serviceResonpse.isSucceeded)
+                    if (serviceResponse.isSucceeded)
                     {
                         PurchaseProduct(
-                            serviceResonpse.output.developerPayload,
-                            serviceResonpse.output.sku,
-                            (purchasedAlredy) =>
+                            serviceResponse.output.developerPayload,
+                            serviceResponse.output.sku,
+                            (purchasedAlready) =>
                             {
-                                if (!purchasedAlredy)
+                                if (!purchasedAlready)
                                 {
                                     _accountService.data.energies += energyPack.amount;
                                     if (energyPack.oneTimeOffer)
@@ -193,27 +193,27 @@ namespace Sysavan.Presentation.HomePage.Shops
                         );
                         return true;
                     }
-                    _serviceRunner.Prompt(serviceResonpse, RetryMode.RetryOrCancel).onRetry = () => { BuyEnergyPack(energyPack); };
+                    _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrCancel).onRetry = () => { BuyEnergyPack(energyPack); };
                     return true;
                 };
         }
 
         private void BuyStickerPack(StickerPackModel stickerPack)
         {
-            ServiceResponse<OrderServiceOutput> serviceResonpse = null;
+            ServiceResponse<OrderServiceOutput> serviceResponse = null;
             _serviceRunner
-                .Run(_marketService.Order(stickerPack.id, response => { serviceResonpse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
+                .Run(_marketService.Order(stickerPack.id, response => { serviceResponse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
                 {
-                    if (serviceResonpse.isHandled)
+                    if (serviceResponse.isHandled)
                         return true;
-                    if (serviceResonpse.isSucceeded)
+                    if (serviceResponse.isSucceeded)
                     {
                         PurchaseProduct(
-                            serviceResonpse.output.developerPayload,
-                            serviceResonpse.output.sku,
-                            (purchasedAlredy) =>
+                            serviceResponse.output.developerPayload,
+                            serviceResponse.output.sku,
+                            (purchasedAlready) =>
                             {
-                                if (!purchasedAlredy)
+                                if (!purchasedAlready)
                                 {
                                     _accountService.data.stickerPacks.Add(stickerPack.packId);
                                     if (stickerPack.oneTimeOffer)
@@ -237,7 +237,7 @@ namespace Sysavan.Presentation.HomePage.Shops
                         );
                         return true;
                     }
-                    _serviceRunner.Prompt(serviceResonpse, RetryMode.RetryOrCancel).onRetry = () => { BuyStickerPack(stickerPack); };
+                    _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrCancel).onRetry = () => { BuyStickerPack(stickerPack); };
                     return true;
                 };
         }
@@ -276,20 +276,20 @@ namespace Sysavan.Presentation.HomePage.Shops
 
         private void BuyVipPack(VipModel vipPack)
         {
-            ServiceResponse<OrderServiceOutput> serviceResonpse = null;
+            ServiceResponse<OrderServiceOutput> serviceResponse = null;
             _serviceRunner
-                .Run(_marketService.Order(vipPack.id, response => { serviceResonpse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
+                .Run(_marketService.Order(vipPack.id, response => { serviceResponse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
                 {
-                    if (serviceResonpse.isHandled)
+                    if (serviceResponse.isHandled)
                         return true;
-                    if (serviceResonpse.isSucceeded)
+                    if (serviceResponse.isSucceeded)
                     {
                         PurchaseProduct(
-                            serviceResonpse.output.developerPayload,
-                            serviceResonpse.output.sku,
-                            (purchasedAlredy) =>
+                            serviceResponse.output.developerPayload,
+                            serviceResponse.output.sku,
+                            (purchasedAlready) =>
                             {
-                                if (!purchasedAlredy)
+                                if (!purchasedAlready)
                                 {
                                     _accountService.data.vipExpirationDate = (_accountService.data.vipExpirationDate ?? ServerTime.now).AddDays(vipPack.numberOfDays);
                                     if (vipPack.oneTimeOffer)
@@ -306,7 +306,7 @@ namespace Sysavan.Presentation.HomePage.Shops
                         );
                         return true;
                     }
-                    _serviceRunner.Prompt(serviceResonpse, RetryMode.RetryOrCancel).onRetry = () => { BuyVipPack(vipPack); };
+                    _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrCancel).onRetry = () => { BuyVipPack(vipPack); };
                     return true;
                 };
         }
@@ -505,30 +505,30 @@ namespace Sysavan.Presentation.HomePage.Shops
             Action onQuit = default;
             _marketService.PurchaseProduct(sku, developerPayload, purchase =>
             {
-                ServiceResponse serviceResonpse = null;
+                ServiceResponse serviceResponse = null;
                 _serviceRunner
-                .Run(_marketService.VerifyOrder(purchase.purchaseToken, purchase.productId, response => { serviceResonpse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
+                .Run(_marketService.VerifyOrder(purchase.purchaseToken, purchase.productId, response => { serviceResponse = response; }), false, AsyncTaskPriority.High).onFinish += () =>
                 {
-                    if (serviceResonpse.isHandled)
+                    if (serviceResponse.isHandled)
                         return true;
-                    if (serviceResonpse.isSucceeded)
+                    if (serviceResponse.isSucceeded)
                     {
                         _marketService.ConsumeProduct(sku, null, null);
                         onDone(false);
                         DialogBoxManager.Get<MessageBox>().Open("پیغام", "از خرید شما متشکریم");
                         return true;
                     }
-                    if (serviceResonpse.resultCode == Domain.Enums.ApiResultCode.PurchaseAlreadyVerified)
+                    if (serviceResponse.resultCode == Domain.Enums.ApiResultCode.PurchaseAlreadyVerified)
                     {
                         _marketService.ConsumeProduct(sku, null, null);
                         onDone(true);
                         DialogBoxManager.Get<MessageBox>().Open("پیغام", "این محصول قبلا خریداری و به حساب شما اضافه شده");
                         return true;
                     }
-                    var prompt = _serviceRunner.Prompt(serviceResonpse, RetryMode.RetryOrQuit);
+                    var prompt = _serviceRunner.Prompt(serviceResponse, RetryMode.RetryOrQuit);
                     prompt.onRetry += () =>
                     {
-                        if (serviceResonpse.isInternetNotReachable)
+                        if (serviceResponse.isInternetNotReachable)
                             PurchaseProduct(developerPayload, sku, onDone);
                         else
                             _applicationService.Restart();

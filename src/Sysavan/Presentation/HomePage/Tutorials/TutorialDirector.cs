@@ -70,7 +70,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
 
             if (_tutorialService.isFirstGamePlayed && _tutorialService.isTutorialCompleted)
             {
-                HomePageUI.current.homeUI.gameMenuUI.isPostpondingPromptFriendlyGameRequests = false;
+                HomePageUI.current.homeUI.gameMenuUI.isPostponingPromptFriendlyGameRequests = false;
                 tutorialSegment = TutorialSegment.None;
 
                 return;
@@ -79,7 +79,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
             if (!_tutorialService.isTutorialCompleted)
                 tutorialSegment = _tutorialService.isFirstGamePlayed ? TutorialSegment.SegmentTwo : TutorialSegment.SegmentOne;
 
-            HomePageUI.current.homeUI.gameMenuUI.isPostpondingPromptFriendlyGameRequests = true;
+            HomePageUI.current.homeUI.gameMenuUI.isPostponingPromptFriendlyGameRequests = true;
 
             _latestTutorial = tutorialSegment == TutorialSegment.SegmentTwo ? TutorialManager.instance.Get(GameMenuUI_Avatar_Tutorial) : null;
 
@@ -94,7 +94,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
             Page.onEachPageClosed += OnEachPageClosed;
         }
 
-        void GameStatusUI_OnAnswersSubmited(RoundListUI roundListUI)
+        void GameStatusUI_OnAnswersSubmitted(RoundListUI roundListUI)
         {
             if (!isPlaying)
                 return;
@@ -105,9 +105,9 @@ namespace Sysavan.Presentation.HomePage.Tutorials
             var game = roundListUI.game;
             var sortedRounds = game.GetSortedRounds();
             var currentRound = sortedRounds[0];
-            var answerResultIndicatopr = roundListUI.roundListView.GetAnswerResultIndicatorsForCurrentPlayer();
+            var answerResultIndicators = roundListUI.roundListView.GetAnswerResultIndicatorsForCurrentPlayer();
 
-            if (answerResultIndicatopr == null)
+            if (answerResultIndicators == null)
             {
                 Debug.Log("answerIndicators is null");
                 return;
@@ -115,9 +115,9 @@ namespace Sysavan.Presentation.HomePage.Tutorials
 
             var gameStatusUIViewAnswersTutorial = TutorialManager.instance.Get<SimpleTutorial>(GameStatusUI_ViewAnswers_Tutorial);
 
-            gameStatusUIViewAnswersTutorial.transparentTargets = answerResultIndicatopr.Select(a => a.iconImage.gameObject).ToArray();
-            gameStatusUIViewAnswersTutorial.targetButtons = answerResultIndicatopr.Select(a => a.button).ToArray();
-            gameStatusUIViewAnswersTutorial.pointerTarget = answerResultIndicatopr[1].GetComponent<RectTransform>();
+            gameStatusUIViewAnswersTutorial.transparentTargets = answerResultIndicators.Select(a => a.iconImage.gameObject).ToArray();
+            gameStatusUIViewAnswersTutorial.targetButtons = answerResultIndicators.Select(a => a.button).ToArray();
+            gameStatusUIViewAnswersTutorial.pointerTarget = answerResultIndicators[1].GetComponent<RectTransform>();
             _latestTutorial = TutorialManager.instance.Run(gameStatusUIViewAnswersTutorial);
         }
 
@@ -150,9 +150,9 @@ namespace Sysavan.Presentation.HomePage.Tutorials
             var game = roundListUI.game;
             var sortedRounds = game.GetSortedRounds();
             var currentRound = sortedRounds[0];
-            var answerResultIndicatopr = roundListUI.roundListView.GetAnswerResultIndicatorsForCurrentPlayer();
+            var answerResultIndicators = roundListUI.roundListView.GetAnswerResultIndicatorsForCurrentPlayer();
 
-            if (answerResultIndicatopr == null)
+            if (answerResultIndicators == null)
             {
                 Debug.Log("answerIndicators is null");
                 return;
@@ -160,9 +160,9 @@ namespace Sysavan.Presentation.HomePage.Tutorials
 
             var gameStatusUIViewAnswersTutorial = _latestTutorial as SimpleTutorial;
 
-            gameStatusUIViewAnswersTutorial.ChangeTransparentTargets(answerResultIndicatopr.Select(a => a.iconImage.gameObject).ToArray());
-            gameStatusUIViewAnswersTutorial.ChangeTargetButtons(answerResultIndicatopr.Select(a => a.button).ToArray());
-            gameStatusUIViewAnswersTutorial.ChangePointerTarget(answerResultIndicatopr[1].GetComponent<RectTransform>());
+            gameStatusUIViewAnswersTutorial.ChangeTransparentTargets(answerResultIndicators.Select(a => a.iconImage.gameObject).ToArray());
+            gameStatusUIViewAnswersTutorial.ChangeTargetButtons(answerResultIndicators.Select(a => a.button).ToArray());
+            gameStatusUIViewAnswersTutorial.ChangePointerTarget(answerResultIndicators[1].GetComponent<RectTransform>());
         }
 
         void OnDestroy()
@@ -177,7 +177,7 @@ namespace Sysavan.Presentation.HomePage.Tutorials
         {
             tutorialSegment = TutorialSegment.None;
 
-            HomePageUI.current.homeUI.gameMenuUI.isPostpondingPromptFriendlyGameRequests = false;
+            HomePageUI.current.homeUI.gameMenuUI.isPostponingPromptFriendlyGameRequests = false;
         }
 
         void OnEachPageClosed(Page page)
@@ -360,8 +360,8 @@ namespace Sysavan.Presentation.HomePage.Tutorials
             if (_latestTutorial.id == SelectGameTypeUI_RankedMatch_Tutorial)
                 _latestTutorial = TutorialManager.instance.Run(GameStatusUI_Play_Tutorial);
 
-            gameStatusUI.roundListUI.onAnswersSubmited -= GameStatusUI_OnAnswersSubmited;
-            gameStatusUI.roundListUI.onAnswersSubmited += GameStatusUI_OnAnswersSubmited;
+            gameStatusUI.roundListUI.onAnswersSubmitted -= GameStatusUI_OnAnswersSubmitted;
+            gameStatusUI.roundListUI.onAnswersSubmitted += GameStatusUI_OnAnswersSubmitted;
 
             gameStatusUI.onQuestionUIClosed -= GameStatusUI_OnQuestionUIClosed;
             gameStatusUI.onQuestionUIClosed += GameStatusUI_OnQuestionUIClosed;

@@ -45,17 +45,17 @@ namespace Sysavan.Presentation.HomePage.Home.GameMenu
         DiContainer _diContainer;
         FriendlyGameRequestHandler _friendlyGameRequestHandler;
         IGameHelperService _gameHelperService;
-        bool _isPostpondingPromptFriendlyGameRequests;
+        bool _isPostponingPromptFriendlyGameRequests;
         ILevelsService _levelsService;
         INewsService _newsService;
         ServiceRunner _serviceRunner;
 
-        public bool isPostpondingPromptFriendlyGameRequests
+        public bool isPostponingPromptFriendlyGameRequests
         {
-            get => _isPostpondingPromptFriendlyGameRequests;
+            get => _isPostponingPromptFriendlyGameRequests;
             set
             {
-                _isPostpondingPromptFriendlyGameRequests = value;
+                _isPostponingPromptFriendlyGameRequests = value;
 
                 if (!value)
                     PromptFriendlyGameRequests();
@@ -102,7 +102,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameMenu
 
         public void PromptFriendlyGameRequests()
         {
-            if (isPostpondingPromptFriendlyGameRequests)
+            if (isPostponingPromptFriendlyGameRequests)
                 return;
 
             _friendlyGameRequestHandler.PromptRequests(true);

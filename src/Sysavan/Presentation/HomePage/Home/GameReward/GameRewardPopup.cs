@@ -39,16 +39,16 @@ namespace Sysavan.Presentation.HomePage.Home.GameReward
             });
         }
 
-        public void SetAsNonProgressiveMode(int coins, int score, int experinceAmount)
+        public void SetAsNonProgressiveMode(int coins, int score, int experienceAmount)
         {
             progressiveMode = false;
             playingProgressAnimation = false;
             coinsText.text = PrefixNumberSign(coins);
             scoreText.text = PrefixNumberSign(score);
-            experienceText.text = PrefixNumberSign(experinceAmount);
+            experienceText.text = PrefixNumberSign(experienceAmount);
         }
 
-        public void SetAsProgressiveMode(int coins, int score, int currentExperice, int givenExperience, int currentLevel)
+        public void SetAsProgressiveMode(int coins, int score, int currentExperience, int givenExperience, int currentLevel)
         {
             progressiveMode = true;
             playingProgressAnimation = true;
@@ -56,7 +56,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameReward
             coinsText.text = PrefixNumberSign(coins);
             scoreText.text = PrefixNumberSign(score);
 
-            experienceBar.Set(currentExperice, givenExperience, currentLevel,
+            experienceBar.Set(currentExperience, givenExperience, currentLevel,
                 () => playingProgressAnimation = false);
         }
 

@@ -40,7 +40,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
         private ITutorialService _tutorialService;
 
-        public event Action<RoundListUI> onAnswersSubmited;
+        public event Action<RoundListUI> onAnswersSubmitted;
 
         [Inject]
         public void InjectServices(ServiceRunner serviceRunner,
@@ -197,9 +197,9 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
             };
         }
 
-        private void OnAnswersSubmited()
+        private void OnAnswersSubmitted()
         {
-            onAnswersSubmited?.Invoke(this);
+            onAnswersSubmitted?.Invoke(this);
         }
 
         private void OnAskedQuestions()
@@ -211,7 +211,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
             UpdateUI();
 
-            SubmitAnswers(() => { UpdateGame(OnAnswersSubmited); });
+            SubmitAnswers(() => { UpdateGame(OnAnswersSubmitted); });
         }
 
         private void OnForceCloseDueToTimesUp()

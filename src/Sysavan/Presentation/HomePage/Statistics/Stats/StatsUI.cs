@@ -35,7 +35,7 @@ namespace Sysavan.Presentation.HomePage.Statistics.Stats
             _serviceRunner = serviceRunner;
         }
 
-        private readonly List<CategoryInformation> catgories = new List<CategoryInformation>();
+        private readonly List<CategoryInformation> categories = new List<CategoryInformation>();
 
         public CategoryInformation CategoryInformation;
 
@@ -191,7 +191,7 @@ namespace Sysavan.Presentation.HomePage.Statistics.Stats
             foreach (var statsModel in output.details)
             {
                 var categoryInformation = _diContainer.InstantiatePrefab(CategoryInformation, GetParent(statsModel.category)).GetComponent<CategoryInformation>();
-                catgories.Add(categoryInformation);
+                categories.Add(categoryInformation);
                 categoryInformation.SetStats(statsModel);
                 switch (GetSubject(statsModel.category))
                 {
@@ -217,11 +217,11 @@ namespace Sysavan.Presentation.HomePage.Statistics.Stats
 
         private void ClearCategories()
         {
-            foreach (var catgory in catgories)
+            foreach (var category in categories)
             {
-                Destroy(catgory.gameObject);
+                Destroy(category.gameObject);
             }
-            catgories.Clear();
+            categories.Clear();
         }
 
         private void GetUserStats(long userId)

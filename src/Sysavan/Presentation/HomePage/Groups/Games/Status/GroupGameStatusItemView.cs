@@ -91,15 +91,15 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                       userRound.userId != _accountService.userId && userRound.finished
                     : userRound.finished;
 
-                var startCount = 0;
+                var starCount = 0;
 
                 if (hideStars)
                 {
-                    startCount = userRound.answeredCount;
+                    starCount = userRound.answeredCount;
                     
                     if (!userRound.finished && _groupGameService.isLatestQuestionSeenButNotSubmitted)
                     {
-                        startCount++;
+                        starCount++;
                     }
                 }
 
@@ -109,7 +109,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                     displayName = user.displayName,
                     halfStars = hideStars ? Mathf.Min(userRound.starCount, maxGroupStar) : 0,
                     fullStars = hideStars ? Mathf.Max(userRound.starCount - maxGroupStar, 0) : 0,
-                    startCount = startCount,
+                    starCount = starCount,
                     userId = user.id
                 };
             }

@@ -457,7 +457,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
             if (questions is null)
                 throw new NullReferenceException("question parameter should not be null");
 
-            var aswersDTOArray = answers.Select(answer => new Answer()
+            var answerDTOs = answers.Select(answer => new Answer()
             {
                 rightAnswered = answer.rightAnswered, serializedAnswer = answer.answerJson
             }).ToArray();
@@ -465,7 +465,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
             questionUI.OpenAllInViewMode(this, null, forciblyClosed =>
                 {
                     onDone();
-                }, Difficulty.Hard, questions, aswersDTOArray, category);
+                }, Difficulty.Hard, questions, answerDTOs, category);
         }
 
         private void StartGame(Category category)

@@ -21,7 +21,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
         public void Set(GroupGameUserInfoViewParams parameters, Action onStarsClick)
         {
             Set(parameters.userId, parameters.displayName, parameters.avatarPartIds,
-                parameters.halfStars, parameters.fullStars, parameters.startCount, onStarsClick);
+                parameters.halfStars, parameters.fullStars, parameters.starCount, onStarsClick);
         }
 
         public void Set(long userId, string displayName,

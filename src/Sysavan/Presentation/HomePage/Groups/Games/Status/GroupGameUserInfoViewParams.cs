@@ -6,7 +6,7 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
         public string displayName;
         public int fullStars;
         public int halfStars;
-        public int startCount;
+        public int starCount;
         public long userId;
     }
 }

@@ -143,7 +143,7 @@ public class GroupProfileUI : Page
         onGroupEdited?.Invoke();
     }
 
-    private void InitializeMemeberListView()
+    private void InitializeMemberListView()
     {
         scrollController.onClick += (item) =>
         {
@@ -510,7 +510,7 @@ public class GroupProfileUI : Page
 
     private void Start()
     { 
-        InitializeMemeberListView();
+        InitializeMemberListView();
         joinButton.onClick.AddListener(() =>
         {
             JoinGroup();
