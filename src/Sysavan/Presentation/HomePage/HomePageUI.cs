@@ -165,7 +165,7 @@ namespace Sysavan.Presentation.HomePage {
             tapsellAds.RequestAndShowAd(null);
         }
 
-        public void SetHeaderVisibility1(bool value)
+        public void SetHeaderVisibility(bool value)
         {
         }
 

@@ -559,9 +559,9 @@ namespace Sysavan.Presentation.Startup
 
         private void ValidateTokens(Action<bool> onDone)
         {
-            var lifetimeBoarder = (int) (TimeSpan.FromDays(2).TotalSeconds);
+            var expireThreshold = (int) (TimeSpan.FromDays(2).TotalSeconds);
 
-            var validationResult = _accountService.ValidateTokens(lifetimeBoarder);
+            var validationResult = _accountService.ValidateTokens(expireThreshold);
             if (validationResult == OAuthTokensValidationResult.TokensNotFound)
             {
                 onDone(true);

@@ -105,8 +105,8 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             foreach (var avatar in avatarModels)
             {
                 var avatarPartIds = _avatarService.GetAvatarPartIds(_accountService.data.avatarPartIds);
-                var b = avatarPartIds.Any(x => x == avatar.avatarPartId);
-                if (b) return avatar;
+                var isWorn = avatarPartIds.Any(x => x == avatar.avatarPartId);
+                if (isWorn) return avatar;
             }
 
             var defaultAvatar = avatarModels.FirstOrDefault();
@@ -276,28 +276,28 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             }
 
             int shopItemId;
-            int newAvatarPartIds;
+            int newAvatarPartId;
             if (details.haveGroupId)
             {
-                newAvatarPartIds = AvatarPopup.Details.avatarPartId;
+                newAvatarPartId = AvatarPopup.Details.avatarPartId;
                 shopItemId = AvatarPopup.Details.id;
             }
             else
             {
-                newAvatarPartIds = details.avatarPartId;
+                newAvatarPartId = details.avatarPartId;
                 shopItemId = details.id;
             }
 
             switch (details.type)
             {
                 case ShopAvatarType.Set:
-                    SetAvatar(details, newAvatarPartIds);
+                    SetAvatar(details, newAvatarPartId);
                     break;
                 case ShopAvatarType.Bought:
-                    SetAvatar(details, newAvatarPartIds);
+                    SetAvatar(details, newAvatarPartId);
                     break;
                 case ShopAvatarType.SoftCurrency:
-                    BuyAvatar(details, shopItemId, newAvatarPartIds);
+                    BuyAvatar(details, shopItemId, newAvatarPartId);
                     break;
                 case ShopAvatarType.HardCurrency:
                     Purchase(details);
@@ -428,8 +428,8 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
                     return true;
                 }
 
-                var x = _serviceRunner.Prompt(response, RetryMode.RetryOrCancel);
-                x.onRetry = () => { BuyAvatar(details); };
+                var prompt = _serviceRunner.Prompt(response, RetryMode.RetryOrCancel);
+                prompt.onRetry = () => { BuyAvatar(details); };
                 return true;
             };
         }
@@ -481,20 +481,20 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             var withSoftCurrencyShopAvatars =
                 _shopsService.shop.softCurrencyShop.avatars.Where(a => a.groupId.HasValue);
             var avatarModels = new List<AvatarModel>();
-            foreach (var variable in withSoftCurrencyShopAvatars)
+            foreach (var softCurrencyAvatar in withSoftCurrencyShopAvatars)
             {
-                var ids = _avatarService.GetAvatarPartIds(variable.avatarPartIds);
+                var ids = _avatarService.GetAvatarPartIds(softCurrencyAvatar.avatarPartIds);
                 foreach (var item in ids)
                 {
                     avatarModels.Add(new AvatarModel
                     {
-                        arrangement = variable.arrangement,
+                        arrangement = softCurrencyAvatar.arrangement,
                         avatarPartId = item,
-                        requiredLevel = variable.requiredLevel,
-                        cost = variable.requiredCoins,
-                        id = variable.id,
+                        requiredLevel = softCurrencyAvatar.requiredLevel,
+                        cost = softCurrencyAvatar.requiredCoins,
+                        id = softCurrencyAvatar.id,
                         type = ShopAvatarType.SoftCurrency,
-                        groupId = variable.groupId.Value
+                        groupId = softCurrencyAvatar.groupId.Value
                     });
                 }
             }
@@ -585,7 +585,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
             var shopModels = new List<AvatarShopModel>();
             foreach (var group in grouping)
             {
-                var shopModelsz = group.Select((item, index) => new AvatarShopModel
+                var groupShopModels = group.Select((item, index) => new AvatarShopModel
                 {
                     arrangement = item.arrangement,
                     avatarPartId = item.avatarPartId,
@@ -599,7 +599,7 @@ namespace Sysavan.Presentation.HomePage.Home.AvatarShop
                     avatarType = avatarPartType,
                     avatarModels = AvatarShopModels(group, 0, avatarPartType)
                 }).ToList();
-                shopModels.Add(DefaultAvatarModel(shopModelsz.ToList()));
+                shopModels.Add(DefaultAvatarModel(groupShopModels.ToList()));
             }
 
             var i = 0;

@@ -131,8 +131,7 @@ namespace Sysavan.Presentation.HomePage.Home.ChangeDisplayName
                         _applicationService.Restart();
                     }
                 };
-                MessageBoxResult messageBoxResult2 = messageBoxResult;
-                messageBoxResult2.onQuit = (Action)Delegate.Combine(messageBoxResult2.onQuit, new Action(_applicationService.Quit));
+                messageBoxResult.onQuit += _applicationService.Quit;
                 return true;
             };
         }
@@ -175,8 +174,7 @@ namespace Sysavan.Presentation.HomePage.Home.ChangeDisplayName
                         _applicationService.Restart();
                     }
                 };
-                MessageBoxResult messageBoxResult2 = messageBoxResult;
-                messageBoxResult2.onQuit = (Action)Delegate.Combine(messageBoxResult2.onQuit, new Action(_applicationService.Quit));
+                messageBoxResult.onQuit += _applicationService.Quit;
                 return true;
             };
         }

@@ -156,7 +156,7 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
         public void SetHeaderVisibility(bool value)
         {
-            homePageUI.SetHeaderVisibility1(value);
+            homePageUI.SetHeaderVisibility(value);
         }
 
         public void Show()
@@ -232,9 +232,9 @@ namespace Sysavan.Presentation.HomePage.Home.GameStatus
 
         ProfileDialogBox CreateProfileDialogBox()
         {
-            var re = DialogBoxManager.Get<ProfileDialogBox>("ProfileDialogBox");
-            _diContainer.InjectGameObject(re.gameObject);
-            return re;
+            var profileDialogBox = DialogBoxManager.Get<ProfileDialogBox>("ProfileDialogBox");
+            _diContainer.InjectGameObject(profileDialogBox.gameObject);
+            return profileDialogBox;
         }
 
         void GetUserProfile(long userId, Action<UserStatsServiceOutput> onDone)

@@ -103,16 +103,15 @@ namespace Sysavan.Presentation.HomePage.Statistics.History
                 zeroResultFoundGameObject.SetActive(false);
                 historyListViewContainer.gameObject.SetActive(true);
                 _historyListView.Clear();
-                int num = 0;
-                GameHistoryServiceOutput[] array = histories;
-                foreach (GameHistoryServiceOutput gameHistoryServiceOutput in array)
+                int shownCount = 0;
+                foreach (GameHistoryServiceOutput gameHistoryServiceOutput in histories)
                 {
-                    if (num >= 20)
+                    if (shownCount >= 20)
                     {
                         break;
                     }
                     _historyListView.AddItem(gameHistoryServiceOutput);
-                    num++;
+                    shownCount++;
                 }
                 _historyListView.Refresh();
             }

@@ -114,8 +114,8 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                 };
             }
 
-            var maxStar1 = 0;
-            var maxStar2 = 0;
+            var teammateMaxStar = 0;
+            var competitorMaxStar = 0;
 
             foreach (var subround in subrounds)
             {
@@ -124,24 +124,24 @@ namespace Sysavan.Presentation.HomePage.Groups.Games.Status
                 if (i == -1)
                 {
                     _listView.AddItem(new GroupGameStatusSubroundModel(subround.id,
-                        CreateParams(subround.teammateRound, maxStar1),
-                        CreateParams(subround.competitorRound, maxStar2)));
+                        CreateParams(subround.teammateRound, teammateMaxStar),
+                        CreateParams(subround.competitorRound, competitorMaxStar)));
                 }
                 else
                 {
-                    _listView.items[i].teammateParams = CreateParams(subround.teammateRound, maxStar1);
-                    _listView.items[i].competitorParams = CreateParams(subround.competitorRound, maxStar2);
+                    _listView.items[i].teammateParams = CreateParams(subround.teammateRound, teammateMaxStar);
+                    _listView.items[i].competitorParams = CreateParams(subround.competitorRound, competitorMaxStar);
                     _listView.InvalidateItemViewAt(i);
                 }
 
                 if (subround.teammateRound != null && subround.teammateRound.finished)
                 {
-                    maxStar1 = Mathf.Max(subround.teammateRound.starCount, maxStar1);
+                    teammateMaxStar = Mathf.Max(subround.teammateRound.starCount, teammateMaxStar);
                 }
 
                 if (subround.competitorRound != null && subround.competitorRound.finished)
                 {
-                    maxStar2 = Mathf.Max(subround.competitorRound.starCount, maxStar2);
+                    competitorMaxStar = Mathf.Max(subround.competitorRound.starCount, competitorMaxStar);
                 }
             }
         }
