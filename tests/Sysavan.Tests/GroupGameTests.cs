@@ -187,6 +187,7 @@ namespace Sysavan.Tests
             var view = question.ViewController;
             Assert.True(p.Until(() => question.viewMode == Sysavan.Presentation.HomePage.Home.Questions.QuestionViewMode.View && view.Win.activeSelf));
             Assert.False(ui.groupGameStatusUI.gameObject.activeSelf);
+            Assert.True(view.IsGroupQuestion);
             Assert.False(view.PreviousButton.gameObject.activeSelf);
             Tap(p, $"{UI}/questionUI/ViewController/NextButton");
             Assert.True(view.Lose.activeSelf && view.PreviousButton.gameObject.activeSelf);

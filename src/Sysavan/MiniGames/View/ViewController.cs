@@ -63,6 +63,7 @@ namespace Sysavan.MiniGames.View
 
         public void ShowGameDetails(Category category, Answer answer, Question questionModel)
         {
+            IsGroupQuestion = false;
             QuestionUI.onHide += Select;
             var categoryGameView = CategoriesDetails.First(x => x.Category == category).GameView;
 
@@ -113,7 +114,6 @@ namespace Sysavan.MiniGames.View
 
         private void ShowDetails(Category category, Answer answer, Question questionModel)
         {
-            IsGroupQuestion = false;
             var categoryGameView = CategoriesDetails.First(x => x.Category == category).GameView;
             
             _gameViewPrefab = _diContainer.InstantiatePrefab(categoryGameView, Parent).GetComponent<GameView>();
