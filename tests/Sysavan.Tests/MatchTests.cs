@@ -63,6 +63,7 @@ namespace Sysavan.Tests
             Tap(p, $"{Menu}/newGameButton");
             Tap(p, $"{Menu}/selectGameTypeUI/{by}RankedMatchButton/button");
             Assert.True(p.Until(() => status.isOpen && status.game != null));
+            p.Until(() => false, 0.2); // a player's pace: the page's first frame (its Start wires the buttons) comes before the next tap
         }
 
         static void Answer(Player p, params bool[] right) => Answer(p, null, right);
